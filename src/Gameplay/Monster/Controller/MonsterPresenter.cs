@@ -55,7 +55,7 @@ namespace JamProject.Features.Gameplay.Monster.Controller
             _model.SetThreatActive(isActive);
             RefreshVisibility();
 
-            if (_model.State == MonsterState.Waiting || _model.State == MonsterState.Hidden)
+            if (_model.State == MonsterState.Dormant || _model.State == MonsterState.Hidden)
             {
                 _view.SetHorizontalVelocity(0f);
             }
@@ -74,7 +74,7 @@ namespace JamProject.Features.Gameplay.Monster.Controller
         {
             // Without a target, or while waiting or hidden, velocity is reset to zero on every
             // tick instead of keeping its last value.
-            if (!_hasTarget || _model.State == MonsterState.Waiting || _model.State == MonsterState.Hidden)
+            if (!_hasTarget || _model.State == MonsterState.Dormant || _model.State == MonsterState.Hidden)
             {
                 _view.SetHorizontalVelocity(0f);
                 RefreshVisibility();
@@ -101,7 +101,7 @@ namespace JamProject.Features.Gameplay.Monster.Controller
 
             // CalculateNextPosition can change the state, so a step that ends in waiting or hidden
             // overrides the velocity just set.
-            if (_model.State == MonsterState.Waiting || _model.State == MonsterState.Hidden)
+            if (_model.State == MonsterState.Dormant || _model.State == MonsterState.Hidden)
             {
                 _view.SetHorizontalVelocity(0f);
             }

@@ -60,7 +60,8 @@ namespace JamProject.Features.Gameplay.Player.Bootstrap
                 // Registration is skipped when no settings controller instance exists.
                 JamProject.Features.Audio.Settings.View.AudioSettingsController.Instance?.RegisterSource(
                     _boxHitAudioSource,
-                    JamProject.Features.Audio.Settings.Service.AudioChannel.Effects);
+                    JamProject.Features.Audio.Settings.Service.AudioChannel.Effects,
+                    1f);
             }
             catch (System.InvalidOperationException exception)
             {
