@@ -59,3 +59,16 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Thrown by the stand-in where Unity throws it, e.g. reading a camera that isn't there.
+    /// </summary>
+    public class UnityException : System.Exception
+    {
+        public UnityException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for Unity's CapsuleCollider2D (UnityEngine), written for this project's scripts.
+namespace UnityEngine
+{
+    // Treated as the box of its size, as the plain physics here uses boxes only.
+    public sealed class CapsuleCollider2D : Collider2D
+    {
+        private Vector2 _size = new Vector2(0.5f, 1f);
+
+        public Vector2 size
+        {
+            get => _size;
+            set => _size = value;
+        }
+
+        internal override void GetWorldBox(out Vector2 min, out Vector2 max)
+        {
+            Vector2 center = WorldCenter();
+            Vector2 scale = AbsoluteScale(transform);
+            Vector2 half = new Vector2(Mathf.Abs(_size.x) * scale.x * 0.5f, Mathf.Abs(_size.y) * scale.y * 0.5f);
+            min = center - half;
+            max = center + half;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for Unity's Font (UnityEngine), written for this project's scripts.
+namespace UnityEngine
+{
+    public sealed class Font : Object
+    {
+        public Font()
+        {
+        }
+
+        public Font(string name)
+        {
+            this.name = name;
+        }
+    }
+}
