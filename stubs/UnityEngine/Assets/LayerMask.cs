@@ -84,10 +84,13 @@ namespace UnityEngine
             }
 
             var userLayers = ParseLayers(File.ReadAllLines(path));
-            // Slots below 8 belong to Unity; the file repeats them, so only user slots are taken.
-            for (var i = 8; i < LayerCount && i < userLayers.Count; i++)
+            // The file repeats the built-in names; only the slots Unity leaves to the user are taken.
+            for (var i = 0; i < LayerCount && i < userLayers.Count; i++)
             {
-                names[i] = string.IsNullOrEmpty(userLayers[i]) ? null : userLayers[i];
+                if (names[i] == null && !string.IsNullOrEmpty(userLayers[i]))
+                {
+                    names[i] = userLayers[i];
+                }
             }
             return names;
         }
