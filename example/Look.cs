@@ -21,7 +21,7 @@ namespace JamProject.Example
             foreach (Text text in HostUI.VisibleTexts())
             {
                 float alpha = HostUI.EffectiveAlpha(text);
-                Console.WriteLine($"  text \"{OneLine(text.text)}\"" + (alpha < 0.995f ? $" (alpha {N(alpha)})" : string.Empty));
+                Console.WriteLine($"  text \"{OneLine(text.text)}\"" + (alpha < 0.995f ? $" (alpha {Alpha(alpha)})" : string.Empty));
             }
 
             List<Selectable> reachable = HostUI.Reachable().ToList();
@@ -50,7 +50,7 @@ namespace JamProject.Example
                 Vector3 position = sprite.transform.position;
                 Console.WriteLine($"  sprite {HostUI.PathOf(sprite.transform)} at ({N(position.x)}, {N(position.y)})"
                     + (sprite.flipX ? " flipped" : string.Empty)
-                    + (sprite.color.a < 0.995f ? $" (alpha {N(sprite.color.a)})" : string.Empty)
+                    + (sprite.color.a < 0.995f ? $" (alpha {Alpha(sprite.color.a)})" : string.Empty)
                     + (camera != null && !OnScreen(camera, sprite.bounds) ? " (off screen)" : string.Empty));
             }
 
@@ -113,6 +113,12 @@ namespace JamProject.Example
         private static string OneLine(string text)
         {
             return string.Join(" / ", text.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+        }
+
+        // A fade's last frames keep a little alpha; two decimals would show it as 0.
+        private static string Alpha(float value)
+        {
+            return value.ToString("0.###", CultureInfo.InvariantCulture);
         }
 
         private static string N(float value)

@@ -35,7 +35,7 @@ namespace JamProject.Example
 
         public static void Build()
         {
-            var audioSettings = new GameObject("Audio Settings Controller").AddComponent<AudioSettingsController>();
+            new GameObject("Audio Settings Controller").AddComponent<AudioSettingsController>();
 
             BuildGround();
             GameObject player = BuildPlayer(new Vector3(0f, PlayerSize.y * 0.5f, 0f));
@@ -52,7 +52,7 @@ namespace JamProject.Example
             BuildTorch(new Vector3(40f, 1f, 0f));
             BuildEndTrigger(new Vector3(60f, 3f, 0f));
             BuildCamera(player.transform);
-            BuildSettingsOverlay(audioSettings);
+            BuildSettingsOverlay();
         }
 
         private static void BuildGround()
@@ -175,12 +175,13 @@ namespace JamProject.Example
             monster.layer = monsterLayer;
             Rigidbody2D body = monster.GetComponent<Rigidbody2D>();
             CapsuleCollider2D capsule = monster.GetComponent<CapsuleCollider2D>();
-            capsule.size = new Vector2(0.8f, 1.4f);
+            // A low, crawling creature: it fits under a player standing on the 1-unit ledge.
+            capsule.size = new Vector2(1.2f, 0.8f);
 
             var visual = new GameObject("Monster Sprite");
             visual.transform.SetParent(monster.transform, false);
             visual.layer = monsterLayer;
-            SpriteRenderer sprite = Placeholders.AddSprite(visual, "monster", 0.9f, 1.5f, new Color(0.1f, 0.08f, 0.1f, 1f));
+            SpriteRenderer sprite = Placeholders.AddSprite(visual, "monster", 1.3f, 0.9f, new Color(0.1f, 0.08f, 0.1f, 1f));
 
             MonsterMovementView view = monster.AddComponent<MonsterMovementView>();
             SceneField.Set(view, "_rigidbody", body);
@@ -274,7 +275,10 @@ namespace JamProject.Example
             SceneField.Set(follow, "target", player);
         }
 
-        private static void BuildSettingsOverlay(AudioSettingsController audioSettings)
+        // The controller's audio settings reference is left empty: at Start it takes the running
+        // AudioSettingsController.Instance, which is the menu's one when the level is reached from
+        // the menu (this scene's own controller then removes itself as a duplicate).
+        private static void BuildSettingsOverlay()
         {
             var canvasObject = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
             canvasObject.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
@@ -295,7 +299,6 @@ namespace JamProject.Example
             menuRect.offsetMin = Vector2.zero;
             menuRect.offsetMax = Vector2.zero;
             SettingsMenuController controller = menu.AddComponent<SettingsMenuController>();
-            SceneField.Set(controller, "_audioSettings", audioSettings);
 
             GameObject panelPrefab = Resources.Load<GameObject>("AudioSettingsPanel");
             if (panelPrefab == null)
