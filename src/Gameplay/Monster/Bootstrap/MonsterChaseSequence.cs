@@ -158,6 +158,7 @@ namespace JamProject.Features.Gameplay.Monster.Bootstrap
 
             _monster.SetTarget(_player.transform);
             _monster.SetThreatActive(true);
+            _monster.SetApproachWhisperEnabled(true);
             _player.SetControlsEnabled(true);
             _audioSource.clip = _chaseClip;
             _audioSource.loop = false;

@@ -1,0 +1,117 @@
+using JamProject.Features.Gameplay.Player.View;
+using JamProject.Features.UI.Menu;
+using UnityEngine;
+using Xunit;
+
+namespace JamProject.Tests
+{
+    public sealed class TweenTests : EngineTest
+    {
+        private static MainMenuBackdropView Backdrop()
+        {
+            var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+            var view = new GameObject("Main Menu", typeof(MainMenuBackdropView)).GetComponent<MainMenuBackdropView>();
+            view.Initialize(canvas.transform, AudioClip.Create("menu music", 44100 * 30, 1, 44100, false), 0.8f);
+            return view;
+        }
+
+        [Fact]
+        public void Reveal_FadesBackdropInOnUnscaledTime()
+        {
+            MainMenuBackdropView view = Backdrop();
+            CanvasGroup backdrop = Get<CanvasGroup>(view, "_canvasGroup");
+            Time.timeScale = 0f;
+
+            view.Reveal(1f);
+            EngineHost.RunSeconds(0.5f);
+            Assert.InRange(backdrop.alpha, 0.3f, 0.7f);
+            EngineHost.RunSeconds(0.6f);
+
+            Assert.Equal(1f, backdrop.alpha);
+        }
+
+        [Fact]
+        public void Reveal_BeamSweepKeepsLoopingOnUnscaledTime()
+        {
+            MainMenuBackdropView view = Backdrop();
+            CanvasGroup left = Get<CanvasGroup>(view, "_leftBeamGroup");
+            CanvasGroup right = Get<CanvasGroup>(view, "_rightBeamGroup");
+            Time.timeScale = 0f;
+
+            // One 7 s cycle: left fades out over 2.8 s, hold 0.7 s, fades back over 2.8 s, hold 0.7 s.
+            view.Reveal(1f);
+            EngineHost.RunSeconds(3.2f);
+            AssertAlphas(0f, 0.6f, left, right);
+            EngineHost.RunSeconds(3.4f);
+            AssertAlphas(0.6f, 0f, left, right);
+            EngineHost.RunSeconds(1.4f);
+            Assert.InRange(left.alpha, 0.3f, 0.59f);
+            EngineHost.RunSeconds(2.2f);
+            AssertAlphas(0f, 0.6f, left, right);
+        }
+
+        private static void AssertAlphas(float left, float right, CanvasGroup leftGroup, CanvasGroup rightGroup)
+        {
+            Assert.Equal(left, leftGroup.alpha, 3);
+            Assert.Equal(right, rightGroup.alpha, 3);
+        }
+
+        [Fact]
+        public void FadeOutMusic_BringsMusicToSilenceThenStopsIt()
+        {
+            MainMenuBackdropView view = Backdrop();
+            AudioSource music = Get<AudioSource>(view, "_musicSource");
+            view.Reveal(0.1f);
+            Assert.True(music.isPlaying);
+
+            view.FadeOutMusic(1f);
+            EngineHost.RunSeconds(0.5f);
+            Assert.InRange(music.volume, 0.2f, 0.6f);
+            Assert.True(music.isPlaying);
+            EngineHost.RunSeconds(0.6f);
+
+            Assert.Equal(0f, music.volume);
+            Assert.False(music.isPlaying);
+        }
+
+        [Fact]
+        public void PlayerView_LoopsSquashWhileRunningAndReturnsToBaseScaleWhenIdle()
+        {
+            GameObject player, visual;
+            using (EngineHost.DeferWake())
+            {
+                new GameObject("Ground", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(200f, 1f);
+                player = new GameObject("Player", typeof(PlayerMovementView));
+                player.transform.position = new Vector3(0f, 1.01f, 0f);
+                visual = new GameObject("Visual", typeof(SpriteRenderer));
+                visual.transform.SetParent(player.transform, false);
+                Set(player.GetComponent<PlayerMovementView>(), "_visualRoot", visual.transform);
+            }
+
+            var body = player.GetComponent<Rigidbody2D>();
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(Vector3.one, visual.transform.localScale);
+
+            float min = 2f, max = 0f;
+            for (int frame = 0; frame < 120; frame++)
+            {
+                body.linearVelocity = new Vector2(3f, body.linearVelocity.y);
+                EngineHost.Step();
+                float x = visual.transform.localScale.x;
+                if (frame >= 60)
+                {
+                    min = Mathf.Min(min, x);
+                    max = Mathf.Max(max, x);
+                }
+            }
+
+            // Run squash 0.07 yoyos between the base width 1 and 1.07, also in the second second.
+            Assert.InRange(min, 0.999f, 1.01f);
+            Assert.InRange(max, 1.06f, 1.0701f);
+
+            body.linearVelocity = Vector2.zero;
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(Vector3.one, visual.transform.localScale);
+        }
+    }
+}
