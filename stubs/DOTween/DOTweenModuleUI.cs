@@ -34,7 +34,7 @@ namespace DG.Tweening
             return Shortcuts.Create(target, duration, () =>
             {
                 Vector2 start = target.anchoredPosition;
-                return progress => target.anchoredPosition = Shortcuts.Snap(Shortcuts.Lerp(start, endValue, progress), snapping);
+                return progress => target.anchoredPosition = Shortcuts.Snap(start + (endValue - start) * progress, snapping);
             });
         }
     }

@@ -21,17 +21,7 @@ namespace DG.Tweening
 
         internal void AddTween(float position, Tween tween)
         {
-            if (tween == null || tween == this || tween._parent != null || !tween._active)
-            {
-                return;
-            }
-
             tween._parent = this;
-            if (tween._loops < 0)
-            {
-                tween._loops = 1;
-            }
-
             position = Math.Max(0f, position);
             Add(new Item { Start = position, Tween = tween });
             _lastPosition = position;
@@ -96,14 +86,6 @@ namespace DG.Tweening
             }
         }
 
-        internal override void ReturnToPreviousLoop()
-        {
-            if (_loopType == LoopType.Restart)
-            {
-                Goto(0f, _duration, true, false);
-            }
-        }
-
         private float EaseTimeline(float time)
         {
             float eased = _duration * Easing.Evaluate(_ease, time / _duration);
@@ -145,14 +127,7 @@ namespace DG.Tweening
             for (int i = _items.Count - 1; i >= 0 && IsActiveDeep; i--)
             {
                 Item item = _items[i];
-                if (item.Tween == null)
-                {
-                    if (item.Start > to || to <= 0f)
-                    {
-                        item.Fired = false;
-                    }
-                }
-                else if (item.Start <= from && item.End >= to)
+                if (item.Tween != null && item.Start <= from && item.End >= to)
                 {
                     item.Tween.MoveTo(Math.Clamp(to - item.Start, 0f, item.Tween.Span), false, false);
                 }

@@ -16,12 +16,12 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping)
         {
             return Shortcuts.Create(target, duration, () =>
             {
                 Vector3 start = target.position;
-                return progress => target.position = Shortcuts.Snap(Shortcuts.Lerp(start, endValue, progress), snapping);
+                return progress => target.position = Shortcuts.Snap(start + (endValue - start) * progress, snapping);
             });
         }
 
@@ -30,13 +30,8 @@ namespace DG.Tweening
             return Shortcuts.Create(target, duration, () =>
             {
                 Vector3 start = target.localScale;
-                return progress => target.localScale = Shortcuts.Lerp(start, endValue, progress);
+                return progress => target.localScale = start + (endValue - start) * progress;
             });
-        }
-
-        public static Tweener DOScale(this Transform target, float endValue, float duration)
-        {
-            return DOScale(target, new Vector3(endValue, endValue, endValue), duration);
         }
 
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
@@ -70,7 +65,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Shakes the scale towards start + punch and back, ending on the start scale.</summary>
-        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
+        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato, float elasticity)
         {
             float[] swings = Shortcuts.PunchSwings(vibrato, elasticity);
             return Shortcuts.Create(target, duration, () =>
@@ -88,7 +83,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Shakes the local rotation (euler degrees) towards start + punch and back.</summary>
-        public static Tweener DOPunchRotation(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
+        public static Tweener DOPunchRotation(this Transform target, Vector3 punch, float duration, int vibrato, float elasticity)
         {
             float[] swings = Shortcuts.PunchSwings(vibrato, elasticity);
             return Shortcuts.Create(target, duration, () =>
@@ -119,19 +114,6 @@ namespace DG.Tweening
             var tweener = new Tweener(target, duration, setup);
             TweenManager.Add(tweener);
             return tweener;
-        }
-
-        internal static Vector3 Lerp(Vector3 from, Vector3 to, float t)
-        {
-            return new Vector3(
-                from.x + (to.x - from.x) * t,
-                from.y + (to.y - from.y) * t,
-                from.z + (to.z - from.z) * t);
-        }
-
-        internal static Vector2 Lerp(Vector2 from, Vector2 to, float t)
-        {
-            return new Vector2(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t);
         }
 
         internal static Vector3 Snap(Vector3 value, bool snapping)

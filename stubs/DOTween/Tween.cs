@@ -17,7 +17,6 @@ namespace DG.Tweening
         internal bool _unscaled;
         internal object _target;
         internal GameObject _link;
-        internal bool _hasLink;
         internal TweenCallback _onComplete;
         internal Sequence _parent;
 
@@ -43,7 +42,7 @@ namespace DG.Tweening
 
         internal bool TargetDead => _target is UnityEngine.Object unityObject && unityObject == null;
 
-        internal bool LinkDead => _hasLink && _link == null;
+        internal bool LinkDead => _link is not null && _link == null;
 
         internal abstract void Startup();
 
@@ -51,10 +50,6 @@ namespace DG.Tweening
         internal abstract void ApplyDisplay(float from, float to, bool forward, bool callbacks);
 
         internal virtual void StartNewLoop()
-        {
-        }
-
-        internal virtual void ReturnToPreviousLoop()
         {
         }
 
@@ -92,7 +87,6 @@ namespace DG.Tweening
             }
 
             float remaining = delta;
-            int guard = 0;
             while (true)
             {
                 bool lastLoop = _loops > 0 && _loopIndex >= _loops - 1;
@@ -116,15 +110,12 @@ namespace DG.Tweening
                 _loopIndex++;
                 _loopTime = 0f;
                 StartNewLoop();
-                if (_loops < 0 && ++guard > 10000)
-                {
-                    remaining %= _duration;
-                }
             }
 
             FinishIfAtEnd(callbacks);
         }
 
+        // Only tweens nested in a rewinding sequence move backward, and those play a single loop.
         internal void MoveBackward(float delta)
         {
             if (!_started)
@@ -136,27 +127,12 @@ namespace DG.Tweening
             if (_duration <= 0f)
             {
                 ApplyDisplay(0f, 0f, false, false);
-                _loopIndex = 0;
                 return;
             }
 
-            float remaining = delta;
-            while (true)
-            {
-                if (remaining <= _loopTime || _loopIndex == 0)
-                {
-                    float to = Math.Max(0f, _loopTime - remaining);
-                    ApplyLoopSpan(_loopTime, to, false);
-                    _loopTime = to;
-                    break;
-                }
-
-                ApplyLoopSpan(_loopTime, 0f, false);
-                remaining -= _loopTime;
-                _loopIndex--;
-                _loopTime = _duration;
-                ReturnToPreviousLoop();
-            }
+            float to = Math.Max(0f, _loopTime - delta);
+            ApplyLoopSpan(_loopTime, to, false);
+            _loopTime = to;
         }
 
         private void ApplyLoopSpan(float fromTime, float toTime, bool callbacks)

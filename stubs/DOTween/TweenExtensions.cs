@@ -8,19 +8,19 @@ namespace DG.Tweening
         /// <summary>False once the tween is killed or has completed (completed tweens are killed).</summary>
         public static bool IsActive(this Tween t)
         {
-            return t != null && t.IsActiveDeep;
+            return t.IsActiveDeep;
         }
 
         /// <summary>Nested tweens are controlled only through their sequence.</summary>
-        public static void Kill(this Tween t, bool complete = false)
+        public static void Kill(this Tween t, bool complete)
         {
-            t?.KillNow(complete);
+            t.KillNow(complete);
         }
 
         /// <summary>Jumps to the end and fires OnComplete; does nothing to endless loops.</summary>
         public static void Complete(this Tween t)
         {
-            t?.CompleteNow();
+            t.CompleteNow();
         }
 
         /// <summary>For coroutines: waits until the tween completes or is killed.</summary>
@@ -38,7 +38,7 @@ namespace DG.Tweening
                 _tween = tween;
             }
 
-            public override bool keepWaiting => _tween != null && _tween.IsActiveDeep && !_tween._isComplete;
+            public override bool keepWaiting => _tween.IsActiveDeep && !_tween._isComplete;
         }
     }
 }

@@ -23,28 +23,6 @@ namespace UnityEngine
             return (path ?? string.Empty).Replace('\\', '/').Trim().TrimEnd('/');
         }
 
-        internal static void Save(string path, Object asset)
-        {
-            path = NormalizePath(path);
-            Saved[path] = asset;
-            // Writing an asset leaves its folder in place.
-            var slash = path.LastIndexOf('/');
-            if (slash > 0)
-            {
-                AddFolder(path.Substring(0, slash));
-            }
-        }
-
-        internal static void AddFolder(string path)
-        {
-            path = NormalizePath(path);
-            while (path.Length > 0 && Folders.Add(path))
-            {
-                var slash = path.LastIndexOf('/');
-                path = slash > 0 ? path.Substring(0, slash) : string.Empty;
-            }
-        }
-
         internal static bool IsFolder(string path)
         {
             path = NormalizePath(path);
@@ -52,29 +30,19 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The name Resources.Load knows an asset by: its path below a Resources folder, without
-        /// the extension; null when the asset is not inside one.
+        /// The name Resources.Load knows a saved asset (its path starts with Assets/) by: its path
+        /// below a Resources folder, without the extension; null when the asset is not inside one.
         /// </summary>
         internal static string ResourcesName(string path)
         {
-            path = NormalizePath(path);
-            const string folder = "Resources/";
-            int start;
-            if (path.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+            const string folder = "/Resources/";
+            var index = path.IndexOf(folder, StringComparison.OrdinalIgnoreCase);
+            if (index < 0)
             {
-                start = folder.Length;
-            }
-            else
-            {
-                var index = path.IndexOf("/" + folder, StringComparison.OrdinalIgnoreCase);
-                if (index < 0)
-                {
-                    return null;
-                }
-                start = index + folder.Length + 1;
+                return null;
             }
 
-            var name = path.Substring(start);
+            var name = path.Substring(index + folder.Length);
             var slash = name.LastIndexOf('/');
             var dot = name.LastIndexOf('.');
             return dot > slash ? name.Substring(0, dot) : name;

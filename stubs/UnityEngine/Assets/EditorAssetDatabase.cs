@@ -23,7 +23,7 @@ namespace UnityEditor
                 return string.Empty;
             }
 
-            AssetStore.AddFolder(AssetStore.NormalizePath(parentFolder) + "/" + newFolderName);
+            AssetStore.Folders.Add(AssetStore.NormalizePath(parentFolder) + "/" + newFolderName);
             return Guid.NewGuid().ToString("N");
         }
     }

@@ -6,7 +6,7 @@ namespace UnityEditor
     /// <summary>
     /// Marks a static method as an editor menu command; the host finds it by its menu path.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    [AttributeUsage(AttributeTargets.Method)]
     public sealed class MenuItemAttribute : Attribute
     {
         public readonly string menuItem;

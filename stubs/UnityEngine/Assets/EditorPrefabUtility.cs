@@ -31,7 +31,7 @@ namespace UnityEditor
             var asset = HierarchyCopier.Copy(instanceRoot, null, false, null, null, true, out _);
             // An asset is named after its file, not "(Clone)".
             asset.name = Path.GetFileNameWithoutExtension(path);
-            AssetStore.Save(path, asset);
+            AssetStore.Saved[path] = asset;
             return asset;
         }
     }

@@ -16,21 +16,11 @@ namespace UnityEngine
             "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI"
         };
 
-        private static readonly object _namesLock = new object();
         private static string[] _layerNames;
 
         private int _mask;
 
-        public int value
-        {
-            get => _mask;
-            set => _mask = value;
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask._mask;
-        }
+        public int value => _mask;
 
         public static implicit operator LayerMask(int intVal)
         {
@@ -49,7 +39,7 @@ namespace UnityEngine
                 return -1;
             }
 
-            var names = LayerNames();
+            var names = _layerNames ??= ReadLayerNames();
             for (var i = 0; i < names.Length; i++)
             {
                 if (string.Equals(names[i], layerName, StringComparison.Ordinal))
@@ -60,25 +50,14 @@ namespace UnityEngine
             return -1;
         }
 
-        private static string[] LayerNames()
-        {
-            lock (_namesLock)
-            {
-                if (_layerNames == null)
-                {
-                    _layerNames = ReadLayerNames();
-                }
-                return _layerNames;
-            }
-        }
-
         private static string[] ReadLayerNames()
         {
             var names = new string[LayerCount];
             Array.Copy(BuiltinLayers, names, BuiltinLayers.Length);
 
-            var path = FindTagManager();
-            if (path == null)
+            // The build puts a copy beside the program.
+            var path = Path.Combine(AppContext.BaseDirectory, TagManagerPath);
+            if (!File.Exists(path))
             {
                 return names;
             }
@@ -95,27 +74,6 @@ namespace UnityEngine
             return names;
         }
 
-        private static string FindTagManager()
-        {
-            // The build puts a copy beside the program; walking up also finds the project's own
-            // file when the program runs from elsewhere in the repository.
-            var starts = new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() };
-            foreach (var start in starts)
-            {
-                var directory = string.IsNullOrEmpty(start) ? null : new DirectoryInfo(start);
-                while (directory != null)
-                {
-                    var candidate = Path.Combine(directory.FullName, TagManagerPath);
-                    if (File.Exists(candidate))
-                    {
-                        return candidate;
-                    }
-                    directory = directory.Parent;
-                }
-            }
-            return null;
-        }
-
         /// <summary>
         /// Reads the `layers:` sequence of the YAML TagManager: one `- name` item a line, an empty
         /// item for an unused slot.
@@ -125,9 +83,8 @@ namespace UnityEngine
             var layers = new List<string>();
             var inLayers = false;
             var listIndent = -1;
-            foreach (var rawLine in lines)
+            foreach (var line in lines)
             {
-                var line = rawLine.TrimEnd('\r');
                 var trimmed = line.TrimStart();
                 var indent = line.Length - trimmed.Length;
                 if (!inLayers)
@@ -142,27 +99,13 @@ namespace UnityEngine
 
                 // Unity writes the items at the key's own indentation, so anything else at that
                 // depth or above ends the list.
-                if (trimmed.Length == 0)
-                {
-                    continue;
-                }
                 if (indent < listIndent || !(trimmed == "-" || trimmed.StartsWith("- ", StringComparison.Ordinal)))
                 {
                     break;
                 }
-                layers.Add(Unquote(trimmed.Substring(1).Trim()));
+                layers.Add(trimmed.Substring(1).Trim());
             }
             return layers;
-        }
-
-        private static string Unquote(string text)
-        {
-            if (text.Length >= 2
-                && ((text[0] == '"' && text[text.Length - 1] == '"') || (text[0] == '\'' && text[text.Length - 1] == '\'')))
-            {
-                return text.Substring(1, text.Length - 2);
-            }
-            return text;
         }
     }
 }

@@ -5,19 +5,6 @@ namespace UnityEngine
 {
     public partial class Object
     {
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return InstantiateCopy(original, null, false, null, null);
-        }
-
-        /// <summary>
-        /// Keeps the original's local values under the new parent, as Unity does for this overload.
-        /// </summary>
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return InstantiateCopy(original, parent, false, null, null);
-        }
-
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             return InstantiateCopy(original, parent, worldPositionStays, null, null);

@@ -25,13 +25,11 @@ namespace UnityEngine
 
             foreach (var saved in AssetStore.Saved)
             {
-                if (string.Equals(AssetStore.ResourcesName(saved.Key), name, StringComparison.OrdinalIgnoreCase))
+                if (saved.Value is T match
+                    && Object.IsAlive(match)
+                    && string.Equals(AssetStore.ResourcesName(saved.Key), name, StringComparison.OrdinalIgnoreCase))
                 {
-                    var match = AsType<T>(saved.Value);
-                    if (match != null)
-                    {
-                        return match;
-                    }
+                    return match;
                 }
             }
 
@@ -48,7 +46,7 @@ namespace UnityEngine
         /// </summary>
         public static T GetBuiltinResource<T>(string path) where T : Object
         {
-            var key = (typeof(T), path ?? string.Empty);
+            var key = (typeof(T), path);
             if (AssetStore.Builtins.TryGetValue(key, out var cached) && Object.IsAlive(cached))
             {
                 return (T)cached;
@@ -59,7 +57,7 @@ namespace UnityEngine
             {
                 resource = new Font(path);
             }
-            else if (typeof(T) == typeof(Sprite) && path != null && path.StartsWith(BuiltinSkinFolder, StringComparison.Ordinal))
+            else if (typeof(T) == typeof(Sprite) && path.StartsWith(BuiltinSkinFolder, StringComparison.Ordinal))
             {
                 resource = CreateSkinSprite(path);
             }
@@ -72,24 +70,6 @@ namespace UnityEngine
 
             AssetStore.Builtins[key] = resource;
             return (T)resource;
-        }
-
-        private static T AsType<T>(Object asset) where T : Object
-        {
-            if (!Object.IsAlive(asset))
-            {
-                return null;
-            }
-            if (asset is T direct)
-            {
-                return direct;
-            }
-            // A prefab can also be loaded as one of its root's components.
-            if (asset is GameObject root && typeof(Component).IsAssignableFrom(typeof(T)))
-            {
-                return root.GetComponent(typeof(T)) as T;
-            }
-            return null;
         }
 
         private static Sprite CreateSkinSprite(string path)
@@ -132,7 +112,7 @@ namespace UnityEngine
             }
 
             var clipName = name.Substring(name.LastIndexOf('/') + 1);
-            var clip = AudioClip.CreateImported(clipName, samples, channels, frequency, false);
+            var clip = AudioClip.CreateImported(clipName, samples, channels, frequency);
             AssetStore.Loaded[name] = clip;
             return clip;
         }

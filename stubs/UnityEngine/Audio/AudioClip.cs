@@ -8,32 +8,20 @@ namespace UnityEngine
         Unloaded = 0,
         Loading = 1,
         Loaded = 2,
-        Failed = 3,
     }
 
     // Holds no samples, only the clip's shape: its length follows from samples and frequency.
     public sealed class AudioClip : Object
     {
         private int _samples;
-        private int _channels;
         private int _frequency;
-        private bool _preloadAudioData;
         private AudioDataLoadState _loadState;
 
         private AudioClip()
         {
         }
 
-        public float length => _frequency > 0 ? (float)_samples / _frequency : 0f;
-
-        // Samples per channel.
-        public int samples => _samples;
-
-        public int channels => _channels;
-
-        public int frequency => _frequency;
-
-        public bool preloadAudioData => _preloadAudioData;
+        public float length => (float)_samples / _frequency;
 
         public AudioDataLoadState loadState => _loadState;
 
@@ -44,14 +32,9 @@ namespace UnityEngine
 
         // An imported clip, as an asset loader makes one: without preloaded data it starts
         // Unloaded and waits for LoadAudioData (or a Play).
-        internal static AudioClip CreateImported(
-            string name,
-            int lengthSamples,
-            int channels,
-            int frequency,
-            bool preloadAudioData)
+        internal static AudioClip CreateImported(string name, int lengthSamples, int channels, int frequency)
         {
-            return Build(name, lengthSamples, channels, frequency, preloadAudioData);
+            return Build(name, lengthSamples, channels, frequency, false);
         }
 
         // There is no decoding to wait for, so loading completes at once, as Unity's does for a
@@ -83,9 +66,7 @@ namespace UnityEngine
             {
                 name = name,
                 _samples = lengthSamples,
-                _channels = channels,
                 _frequency = frequency,
-                _preloadAudioData = loaded,
                 _loadState = loaded ? AudioDataLoadState.Loaded : AudioDataLoadState.Unloaded,
             };
         }

@@ -47,7 +47,7 @@ namespace UnityEngine
         private double _time;
 
         [NonSerialized]
-        private List<PlayingOneShot> _oneShots;
+        private readonly List<PlayingOneShot> _oneShots = new List<PlayingOneShot>();
 
         static AudioSource()
         {
@@ -140,9 +140,7 @@ namespace UnityEngine
         }
 
         // The one-shots still sounding, oldest first (for a host that lists what is heard).
-        public IReadOnlyList<PlayingOneShot> PlayingOneShots => OneShots;
-
-        private List<PlayingOneShot> OneShots => _oneShots ??= new List<PlayingOneShot>();
+        public IReadOnlyList<PlayingOneShot> PlayingOneShots => _oneShots;
 
         public void Play()
         {
@@ -156,10 +154,8 @@ namespace UnityEngine
                 return;
             }
 
-            if (_clip.loadState != AudioDataLoadState.Loaded)
-            {
-                _clip.LoadAudioData();
-            }
+            // Playing loads a clip whose data is not loaded yet, as in Unity.
+            _clip.LoadAudioData();
 
             // Playing again while playing starts over; a stopped source starts at its seek position.
             if (_isPlaying)
@@ -176,15 +172,10 @@ namespace UnityEngine
         {
             _isPlaying = false;
             _time = 0d;
-            OneShots.Clear();
+            _oneShots.Clear();
         }
 
         public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             if (clip == null)
             {
@@ -197,12 +188,8 @@ namespace UnityEngine
                 return;
             }
 
-            if (clip.loadState != AudioDataLoadState.Loaded)
-            {
-                clip.LoadAudioData();
-            }
-
-            OneShots.Add(new PlayingOneShot(clip, volumeScale, 0d));
+            clip.LoadAudioData();
+            _oneShots.Add(new PlayingOneShot(clip, 1f, 0d));
             MarkActive();
         }
 
@@ -256,7 +243,7 @@ namespace UnityEngine
                 }
 
                 source.Advance(unscaledDeltaTime);
-                if (!source._isPlaying && source.OneShots.Count == 0)
+                if (!source._isPlaying && source._oneShots.Count == 0)
                 {
                     Active.Remove(source);
                 }
@@ -293,17 +280,17 @@ namespace UnityEngine
                 }
             }
 
-            for (int i = OneShots.Count - 1; i >= 0; i--)
+            for (int i = _oneShots.Count - 1; i >= 0; i--)
             {
-                PlayingOneShot shot = OneShots[i];
+                PlayingOneShot shot = _oneShots[i];
                 double elapsed = shot.Elapsed + deltaTime;
                 if (elapsed >= shot.Clip.length - LengthTolerance)
                 {
-                    OneShots.RemoveAt(i);
+                    _oneShots.RemoveAt(i);
                 }
                 else
                 {
-                    OneShots[i] = new PlayingOneShot(shot.Clip, shot.VolumeScale, elapsed);
+                    _oneShots[i] = new PlayingOneShot(shot.Clip, shot.VolumeScale, elapsed);
                 }
             }
         }

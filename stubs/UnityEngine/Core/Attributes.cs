@@ -11,35 +11,24 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class MinAttribute : Attribute
     {
-        public readonly float min;
-
         public MinAttribute(float min)
         {
-            this.min = min;
         }
     }
 
@@ -48,7 +37,6 @@ namespace UnityEngine
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
-        public int order { get; set; }
     }
 
     /// <summary>
@@ -67,11 +55,6 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent, Type requiredComponent2)
         {
             requiredTypes = new[] { requiredComponent, requiredComponent2 };
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            requiredTypes = new[] { requiredComponent, requiredComponent2, requiredComponent3 };
         }
     }
 

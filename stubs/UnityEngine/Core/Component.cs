@@ -16,12 +16,6 @@ namespace UnityEngine
         public GameObject gameObject => _gameObject;
         public Transform transform => _gameObject?.transform;
 
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
-
         public override string name
         {
             get => _gameObject?.name;
@@ -46,16 +40,6 @@ namespace UnityEngine
             return _gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            return _gameObject.TryGetComponent(out component);
-        }
-
         public T[] GetComponents<T>()
         {
             return _gameObject.GetComponents<T>();
@@ -71,11 +55,6 @@ namespace UnityEngine
             return _gameObject.GetComponentInChildren<T>(includeInactive);
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return _gameObject.GetComponentsInChildren<T>(false);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return _gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -84,11 +63,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return _gameObject.GetComponentInParent<T>(false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentInParent<T>(includeInactive);
         }
     }
 
@@ -132,11 +106,6 @@ namespace UnityEngine
             }
 
             return Coroutines.Start(this, routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Coroutines.Stop(routine);
         }
 
         public void StopAllCoroutines()

@@ -13,16 +13,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float Seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            Seconds = seconds;
-        }
-    }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -58,7 +48,6 @@ namespace UnityEngine
         internal bool Done;
         internal object Waiting;
         internal bool WaitsForFixedUpdate;
-        internal double ResumeAt;
         internal int EarliestFrame;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -100,17 +89,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopAllOn(GameObject gameObject)
-        {
-            foreach (Coroutine coroutine in _running.ToArray())
-            {
-                if (ReferenceEquals(coroutine.Owner.gameObject, gameObject))
-                {
-                    Stop(coroutine);
-                }
-            }
-        }
-
         internal static void Clear()
         {
             _running.Clear();
@@ -143,8 +121,6 @@ namespace UnityEngine
         {
             switch (coroutine.Waiting)
             {
-                case WaitForSeconds _:
-                    return Time.ScaledTime >= coroutine.ResumeAt - 1e-6;
                 case CustomYieldInstruction custom:
                     return !custom.keepWaiting;
                 case Coroutine other:
@@ -196,10 +172,6 @@ namespace UnityEngine
                 {
                     case WaitForFixedUpdate _:
                         coroutine.WaitsForFixedUpdate = true;
-                        return;
-                    case WaitForSeconds wait:
-                        coroutine.Waiting = wait;
-                        coroutine.ResumeAt = Time.ScaledTime + wait.Seconds;
                         return;
                     case CustomYieldInstruction custom:
                         if (!custom.keepWaiting)

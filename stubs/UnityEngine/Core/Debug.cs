@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception
@@ -16,11 +15,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message)
-        {
-            Write(LogType.Log, message);
-        }
-
-        public static void Log(object message, Object context)
         {
             Write(LogType.Log, message);
         }

@@ -69,11 +69,6 @@ namespace UnityEngine
             return !(left == right);
         }
 
-        public static implicit operator bool(Object target)
-        {
-            return IsAlive(target);
-        }
-
         internal static bool IsAlive(Object target)
         {
             return !ReferenceEquals(target, null) && !target.IsDestroyed;

@@ -4,26 +4,21 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene
     {
+        private readonly string _path;
+
         internal Scene(int buildIndex, string path)
         {
             this.buildIndex = buildIndex;
-            this.path = path;
+            _path = path;
         }
 
         public int buildIndex { get; }
-        public string path { get; }
-        public string name => EngineHost.SceneName(path);
-
-        public bool IsValid()
-        {
-            return path != null;
-        }
+        public string name => EngineHost.SceneName(_path);
     }
 
     public static class SceneManager

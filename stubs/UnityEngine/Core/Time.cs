@@ -19,8 +19,6 @@ namespace UnityEngine
         public static float deltaTime => InFixedStep ? fixedDeltaTime : ScaledDelta;
         public static float unscaledTime => (float)UnscaledTime;
         public static float unscaledDeltaTime => UnscaledDelta;
-        public static float realtimeSinceStartup => (float)UnscaledTime;
-        public static float fixedTime => (float)FixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
 

@@ -1,12 +1,11 @@
 // Stand-in for Unity's Transform (UnityEngine): the hierarchy, sibling order, and local and world
 // position, rotation and scale.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         private Vector3 _localPosition;
         private Quaternion _localRotation = Quaternion.identity;
@@ -48,12 +47,6 @@ namespace UnityEngine
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 localEulerAngles
         {
             get => localRotation.eulerAngles;
@@ -61,11 +54,8 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
         public int childCount => Children.Count;
-        public Transform root => _parent == null ? this : _parent.root;
 
         public Transform parent
         {
@@ -88,11 +78,6 @@ namespace UnityEngine
                 scale.x == 0f ? 0f : unrotated.x / scale.x,
                 scale.y == 0f ? 0f : unrotated.y / scale.y,
                 scale.z == 0f ? 0f : unrotated.z / scale.z);
-        }
-
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
         }
 
         public virtual void SetParent(Transform newParent, bool worldPositionStays)
@@ -154,11 +139,6 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
         public Transform Find(string path)
         {
             Transform current = this;
@@ -183,24 +163,6 @@ namespace UnityEngine
             }
 
             return current;
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform current = this; current != null; current = current._parent)
-            {
-                if (ReferenceEquals(current, other))
-                {
-                    return true;
-                }
-            }
-
-            return false;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return Children.ToArray().GetEnumerator();
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
 // Stand-in host API for the Input System devices (UnityEngine.InputSystem), written for this project's scripts.
-using System;
+using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
@@ -10,18 +10,12 @@ namespace UnityEngine.InputSystem
     public static class HostInput
     {
         /// <summary>
-        /// Presses or releases a keyboard key by its control name ("tab", "e", "space", "a",
-        /// "leftShift", "upArrow", "1", ...; case does not matter). Returns false for an unknown name.
+        /// Presses or releases a keyboard key by its control name ("tab", "e", "space", "a", "d",
+        /// "w", "s", "leftShift", "upArrow", ...; case does not matter). Returns false for an unknown name.
         /// </summary>
         public static bool SetKey(string name, bool down)
         {
-            if (name == null)
-            {
-                throw new ArgumentNullException(nameof(name));
-            }
-
-            InputRuntime.EnsureHooked();
-            Controls.KeyControl key = InputRuntime.Keyboard.FindKey(name.Trim());
+            ButtonControl key = InputRuntime.Keyboard.FindKey(name);
 
             if (key == null)
             {
@@ -35,14 +29,12 @@ namespace UnityEngine.InputSystem
         /// <summary>Moves the pointer, in screen pixels with the origin at the bottom left.</summary>
         public static void SetMousePosition(Vector2 screenPixels)
         {
-            InputRuntime.EnsureHooked();
             InputRuntime.Mouse.position.SetFromHost(screenPixels);
         }
 
         /// <summary>Presses or releases the left mouse button.</summary>
         public static void SetMouseButton(bool down)
         {
-            InputRuntime.EnsureHooked();
             InputRuntime.Mouse.leftButton.SetFromHost(down);
         }
     }

@@ -1,6 +1,5 @@
 // Stand-in for the .inputactions JSON form of Unity's Input System (UnityEngine.InputSystem), written for this project's scripts.
 using System.Collections.Generic;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -9,17 +8,6 @@ namespace UnityEngine.InputSystem
     // The plain JSON shape of an .inputactions file, in the property order the Input System writes.
     internal sealed class InputActionAssetJson
     {
-        internal static readonly JsonSerializerOptions Options = new JsonSerializerOptions
-        {
-            WriteIndented = true,
-            IndentSize = 4,
-            PropertyNameCaseInsensitive = true,
-            AllowTrailingCommas = true,
-            ReadCommentHandling = JsonCommentHandling.Skip,
-            DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
-            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
-        };
-
         [JsonPropertyName("version")]
         public int? Version { get; set; }
 

@@ -1,15 +1,19 @@
 // Stand-in for the Input System's update loop (UnityEngine.InputSystem), written for this project's scripts.
 using System;
 using System.Collections.Generic;
+using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
     /// <summary>
     /// Owns the devices and the enabled actions. At the start of each frame it latches what the
     /// host set and then raises <c>performed</c> for button actions pressed in that update.
+    /// Touching any static member runs the static constructor, which hooks the frame.
     /// </summary>
     internal static class InputRuntime
     {
+        private const string KeyboardPath = "<Keyboard>/";
+
         private static readonly List<InputAction> EnabledActions = new List<InputAction>();
 
         internal static readonly Keyboard Keyboard = new Keyboard();
@@ -21,17 +25,9 @@ namespace UnityEngine.InputSystem
             EngineHost.ResetState += OnResetState;
         }
 
-        // Touching any static member runs the static constructor above, which hooks the frame.
-        internal static void EnsureHooked()
-        {
-        }
-
         internal static void Register(InputAction action)
         {
-            if (!EnabledActions.Contains(action))
-            {
-                EnabledActions.Add(action);
-            }
+            EnabledActions.Add(action);
         }
 
         internal static void Unregister(InputAction action)
@@ -39,41 +35,17 @@ namespace UnityEngine.InputSystem
             EnabledActions.Remove(action);
         }
 
-        /// <summary>Resolves a binding path such as "&lt;Keyboard&gt;/w"; null when nothing matches.</summary>
-        internal static InputControl ResolvePath(string path)
+        /// <summary>Resolves a binding path such as "&lt;Keyboard&gt;/w"; null for any other device.</summary>
+        internal static ButtonControl ResolvePath(string path)
         {
-            if (string.IsNullOrEmpty(path) || path[0] != '<')
-            {
-                return null;
-            }
-
-            int layoutEnd = path.IndexOf('>');
-
-            if (layoutEnd < 0 || layoutEnd + 2 > path.Length || path[layoutEnd + 1] != '/')
-            {
-                return null;
-            }
-
-            string layout = path.Substring(1, layoutEnd - 1);
-            string control = path.Substring(layoutEnd + 2);
-
-            if (string.Equals(layout, "Keyboard", StringComparison.OrdinalIgnoreCase))
-            {
-                return Keyboard.FindKey(control);
-            }
-
-            if (string.Equals(layout, "Mouse", StringComparison.OrdinalIgnoreCase)
-                || string.Equals(layout, "Pointer", StringComparison.OrdinalIgnoreCase))
-            {
-                return Mouse.FindControl(control);
-            }
-
-            return null;
+            return path.StartsWith(KeyboardPath, StringComparison.OrdinalIgnoreCase)
+                ? Keyboard.FindKey(path.Substring(KeyboardPath.Length))
+                : null;
         }
 
         private static void OnInputUpdate()
         {
-            foreach (InputControl key in Keyboard.AllKeys)
+            foreach (ButtonControl key in Keyboard.AllKeys)
             {
                 key.Latch();
             }
@@ -81,22 +53,9 @@ namespace UnityEngine.InputSystem
             Mouse.Latch();
 
             // A handler may enable or disable actions, so the loop runs over a snapshot.
-            InputAction[] snapshot = EnabledActions.ToArray();
-
-            foreach (InputAction action in snapshot)
+            foreach (InputAction action in EnabledActions.ToArray())
             {
-                if (!action.enabled)
-                {
-                    continue;
-                }
-
-                if (action.OwnerWasDestroyed)
-                {
-                    action.Disable();
-                    continue;
-                }
-
-                if (action.WasPressedInThisUpdate())
+                if (action.Enabled && action.WasPressedInThisUpdate())
                 {
                     action.RaisePerformed();
                 }
@@ -105,7 +64,7 @@ namespace UnityEngine.InputSystem
 
         private static void OnResetState()
         {
-            foreach (InputControl key in Keyboard.AllKeys)
+            foreach (ButtonControl key in Keyboard.AllKeys)
             {
                 key.Clear();
             }
@@ -116,8 +75,6 @@ namespace UnityEngine.InputSystem
             {
                 action.Disable();
             }
-
-            EnabledActions.Clear();
         }
     }
 }

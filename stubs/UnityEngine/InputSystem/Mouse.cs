@@ -1,17 +1,12 @@
 // Stand-in for Unity's Mouse device (UnityEngine.InputSystem), written for this project's scripts.
-using System;
 using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
     public class Mouse
     {
-        private readonly Vector2Control _position = new Vector2Control("position");
-        private readonly ButtonControl _leftButton = new ButtonControl("leftButton");
-
-        internal Mouse()
-        {
-        }
+        private readonly Vector2Control _position = new Vector2Control();
+        private readonly ButtonControl _leftButton = new ButtonControl();
 
         public static Mouse current => InputRuntime.Mouse;
 
@@ -19,22 +14,6 @@ namespace UnityEngine.InputSystem
         public Vector2Control position => _position;
 
         public ButtonControl leftButton => _leftButton;
-
-        internal InputControl FindControl(string name)
-        {
-            if (string.Equals(name, "position", StringComparison.OrdinalIgnoreCase))
-            {
-                return _position;
-            }
-
-            if (string.Equals(name, "leftButton", StringComparison.OrdinalIgnoreCase)
-                || string.Equals(name, "press", StringComparison.OrdinalIgnoreCase))
-            {
-                return _leftButton;
-            }
-
-            return null;
-        }
 
         internal void Latch()
         {

@@ -1,10 +1,7 @@
 // Stand-in for Unity's Color (UnityEngine), written for this project's scripts.
-using System;
-using System.Globalization;
-
 namespace UnityEngine
 {
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         public float r;
         public float g;
@@ -32,15 +29,6 @@ namespace UnityEngine
                 a.g + (b.g - a.g) * t,
                 a.b + (b.b - a.b) * t,
                 a.a + (b.a - a.a) * t);
-        }
-
-        public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
-        public override bool Equals(object obj) => obj is Color other && Equals(other);
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
         }
     }
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
         public float x;
         public float y;
@@ -64,10 +64,6 @@ namespace UnityEngine
                     NormalizeAngle(ey * Mathf.Rad2Deg),
                     NormalizeAngle(ez * Mathf.Rad2Deg));
             }
-            set
-            {
-                this = Euler(value);
-            }
         }
 
         public static Quaternion Inverse(Quaternion rotation)
@@ -79,11 +75,6 @@ namespace UnityEngine
             }
             float inv = 1f / sqr;
             return new Quaternion(-rotation.x * inv, -rotation.y * inv, -rotation.z * inv, rotation.w * inv);
-        }
-
-        public static float Dot(Quaternion a, Quaternion b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
@@ -106,14 +97,6 @@ namespace UnityEngine
                 point.y + rotation.w * ty + (rotation.z * tx - rotation.x * tz),
                 point.z + rotation.w * tz + (rotation.x * ty - rotation.y * tx));
         }
-
-        // Unity treats rotations as equal when their dot product is within 1e-6 of 1.
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
-        public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        public override bool Equals(object obj) => obj is Quaternion other && Equals(other);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
 
         private static float NormalizeAngle(float degrees)
         {

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Vector3 (UnityEngine), written for this project's scripts.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -24,7 +23,6 @@ namespace UnityEngine
         public static Vector3 right => new Vector3(1f, 0f, 0f);
 
         public float sqrMagnitude => x * x + y * y + z * z;
-        public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
         // Clamped to 0..1 as in Unity.
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
@@ -88,22 +86,11 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
-        // Unity compares vectors approximately: equal when closer than 1e-5.
-        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
-        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-
+        // Exact, as Unity's Equals (Assert.Equal compares through it).
         public bool Equals(Vector3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
-        public override bool Equals(object obj) => obj is Vector3 other && Equals(other);
-        public override int GetHashCode() => HashCode.Combine(x, y, z);
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
-        }
     }
 }

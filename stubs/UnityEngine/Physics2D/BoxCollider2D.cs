@@ -13,11 +13,7 @@ namespace UnityEngine
 
         internal override void GetWorldBox(out Vector2 min, out Vector2 max)
         {
-            Vector2 center = WorldCenter();
-            Vector2 scale = AbsoluteScale(transform);
-            Vector2 half = new Vector2(Mathf.Abs(_size.x) * scale.x * 0.5f, Mathf.Abs(_size.y) * scale.y * 0.5f);
-            min = center - half;
-            max = center + half;
+            GetBoxOfSize(_size, out min, out max);
         }
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         private bool _isTrigger;
-        private Vector2 _offset;
 
         // Contacts found in the last physics step, from this collider's side.
         [System.NonSerialized] internal readonly List<PhysicsWorld2D.ContactRecord> Contacts =
@@ -26,12 +25,6 @@ namespace UnityEngine
         {
             get => _isTrigger;
             set => _isTrigger = value;
-        }
-
-        public Vector2 offset
-        {
-            get => _offset;
-            set => _offset = value;
         }
 
         public Bounds bounds
@@ -96,17 +89,27 @@ namespace UnityEngine
             return null;
         }
 
-        // World centre of the offset; rotation is ignored for the shape, as every shape is an
+        // Centred on the object; rotation is ignored for the shape, as every shape is an
         // axis-aligned box here.
         internal Vector2 WorldCenter()
         {
-            return transform.TransformPoint(new Vector3(_offset.x, _offset.y, 0f));
+            return transform.position;
         }
 
         internal static Vector2 AbsoluteScale(Transform target)
         {
             Vector3 scale = target.lossyScale;
             return new Vector2(Mathf.Abs(scale.x), Mathf.Abs(scale.y));
+        }
+
+        // The world box of a box or capsule of this size.
+        internal void GetBoxOfSize(Vector2 size, out Vector2 min, out Vector2 max)
+        {
+            Vector2 center = WorldCenter();
+            Vector2 scale = AbsoluteScale(transform);
+            Vector2 half = new Vector2(Mathf.Abs(size.x) * scale.x * 0.5f, Mathf.Abs(size.y) * scale.y * 0.5f);
+            min = center - half;
+            max = center + half;
         }
 
         internal abstract void GetWorldBox(out Vector2 min, out Vector2 max);

@@ -12,9 +12,6 @@ namespace UnityEngine
             _rigidbody = otherBody;
         }
 
-        // The other collider of the pair.
-        public Collider2D collider => _collider;
-
         // As in Unity: the other body's object when it has one, else the other collider's object.
         public GameObject gameObject => _rigidbody != null ? _rigidbody.gameObject : _collider.gameObject;
     }

@@ -5,13 +5,13 @@ namespace UnityEngine
     {
         public bool useTriggers;
 
-        internal bool UseLayerMask;
-        internal int LayerMaskValue;
+        private bool _useLayerMask;
+        private int _layerMask;
 
         public void SetLayerMask(LayerMask layerMask)
         {
-            UseLayerMask = true;
-            LayerMaskValue = layerMask.value;
+            _useLayerMask = true;
+            _layerMask = layerMask.value;
         }
 
         internal bool Accepts(Collider2D other, bool isTriggerContact)
@@ -21,10 +21,10 @@ namespace UnityEngine
                 return false;
             }
 
-            if (UseLayerMask)
+            if (_useLayerMask)
             {
                 int layer = other.gameObject.layer;
-                return (LayerMaskValue & (1 << layer)) != 0;
+                return (_layerMask & (1 << layer)) != 0;
             }
 
             return true;

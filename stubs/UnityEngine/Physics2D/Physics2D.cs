@@ -7,12 +7,6 @@ namespace UnityEngine
     {
         private const int IgnoreRaycastLayer = 2;
 
-        public static Vector2 gravity
-        {
-            get => PhysicsWorld2D.Gravity;
-            set => PhysicsWorld2D.Gravity = value;
-        }
-
         // As in Unity's default query: triggers count, the Ignore Raycast layer does not, and the
         // result is sorted by increasing z.
         public static Collider2D[] OverlapPointAll(Vector2 point)

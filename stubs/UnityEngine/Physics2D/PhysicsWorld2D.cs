@@ -24,7 +24,7 @@ namespace UnityEngine
 
         private const int DepenetrationPasses = 4;
 
-        internal static Vector2 Gravity = new Vector2(0f, -9.81f);
+        private static readonly Vector2 Gravity = new Vector2(0f, -9.81f);
 
         private static bool _hooked;
         private static readonly HashSet<(Collider2D, Collider2D)> _ignoredPairs = new HashSet<(Collider2D, Collider2D)>();
@@ -48,7 +48,6 @@ namespace UnityEngine
 
         private static void ResetState()
         {
-            Gravity = new Vector2(0f, -9.81f);
             _ignoredPairs.Clear();
             System.Array.Clear(_ignoredLayers, 0, _ignoredLayers.Length);
             _collisionPairs = new HashSet<(Collider2D, Collider2D)>();
@@ -115,16 +114,6 @@ namespace UnityEngine
             return _ignoredLayers[a.gameObject.layer, b.gameObject.layer] || _ignoredPairs.Contains(Key(a, b));
         }
 
-        private static bool IsDynamic(Rigidbody2D body)
-        {
-            return body != null && body.bodyType == RigidbodyType2D.Dynamic;
-        }
-
-        private static bool IsMoving(Rigidbody2D body)
-        {
-            return body != null && body.bodyType != RigidbodyType2D.Static;
-        }
-
         private static void Step()
         {
             float deltaTime = Time.fixedDeltaTime;
@@ -151,7 +140,7 @@ namespace UnityEngine
 
             foreach (Rigidbody2D body in Object.FindObjectsByType<Rigidbody2D>(FindObjectsSortMode.InstanceID))
             {
-                if (body.gameObject.isAsset || !body.simulated || body.bodyType == RigidbodyType2D.Static)
+                if (body.gameObject.isAsset || !body.simulated)
                 {
                     continue;
                 }
@@ -174,34 +163,24 @@ namespace UnityEngine
             }
 
             Vector2 velocity = body.linearVelocity;
-            Vector2 moved = Vector2.zero;
+            velocity += Gravity * (body.gravityScale * deltaTime);
 
-            if (body.bodyType == RigidbodyType2D.Kinematic)
+            float dx = Sweep(body, own, world, 0, velocity.x * deltaTime, out bool blockedX);
+            Shift(own, new Vector2(dx, 0f));
+            if (blockedX)
             {
-                moved = velocity * deltaTime;
-                Shift(own, moved);
+                velocity.x = 0f;
             }
-            else
+
+            float dy = Sweep(body, own, world, 1, velocity.y * deltaTime, out bool blockedY);
+            Shift(own, new Vector2(0f, dy));
+            if (blockedY)
             {
-                velocity += Gravity * (body.gravityScale * deltaTime);
-
-                float dx = Sweep(body, own, world, 0, velocity.x * deltaTime, out bool blockedX);
-                Shift(own, new Vector2(dx, 0f));
-                if (blockedX)
-                {
-                    velocity.x = 0f;
-                }
-
-                float dy = Sweep(body, own, world, 1, velocity.y * deltaTime, out bool blockedY);
-                Shift(own, new Vector2(0f, dy));
-                if (blockedY)
-                {
-                    velocity.y = 0f;
-                }
-
-                moved = new Vector2(dx, dy);
-                moved += Depenetrate(body, own, world, ref velocity);
+                velocity.y = 0f;
             }
+
+            Vector2 moved = new Vector2(dx, dy);
+            moved += Depenetrate(body, own, world, ref velocity);
 
             body.linearVelocity = velocity;
             if (moved.x != 0f || moved.y != 0f)
@@ -290,8 +269,8 @@ namespace UnityEngine
             return allowed;
         }
 
-        // Pushes a body that ended up inside a solid collider (spawned there, or run into by a
-        // kinematic body) out along the shallower axis.
+        // Pushes a body that ended up inside a solid collider (spawned or placed there) out along
+        // the shallower axis.
         private static Vector2 Depenetrate(Rigidbody2D body, List<Collider2D> own, List<Collider2D> world, ref Vector2 velocity)
         {
             Vector2 total = Vector2.zero;
@@ -395,24 +374,20 @@ namespace UnityEngine
                         continue;
                     }
 
+                    // Every body is dynamic, so a pair counts when one of the two has a body.
+                    if (a.StepBody == null && b.StepBody == null)
+                    {
+                        continue;
+                    }
+
                     bool isTrigger = a.isTrigger || b.isTrigger;
                     if (isTrigger)
                     {
-                        if (!IsMoving(a.StepBody) && !IsMoving(b.StepBody))
-                        {
-                            continue;
-                        }
-
                         triggers.Add(Key(a, b));
                         triggerSet.Add(Key(a, b));
                     }
                     else
                     {
-                        if (!IsDynamic(a.StepBody) && !IsDynamic(b.StepBody))
-                        {
-                            continue;
-                        }
-
                         collisions.Add(Key(a, b));
                         collisionSet.Add(Key(a, b));
                     }

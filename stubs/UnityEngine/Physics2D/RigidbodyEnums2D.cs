@@ -3,9 +3,7 @@ namespace UnityEngine
 {
     public enum RigidbodyType2D
     {
-        Dynamic = 0,
-        Kinematic = 1,
-        Static = 2
+        Dynamic = 0
     }
 
     [System.Flags]

@@ -96,38 +96,6 @@ namespace UnityEngine
                 local.z);
         }
 
-        // Whether a world box reaches into this camera's view.
-        internal bool Sees(Bounds bounds)
-        {
-            Vector3 min = bounds.min;
-            Vector3 max = bounds.max;
-            float left = float.PositiveInfinity;
-            float right = float.NegativeInfinity;
-            float bottom = float.PositiveInfinity;
-            float top = float.NegativeInfinity;
-            for (int corner = 0; corner < 8; corner++)
-            {
-                Vector3 point = new Vector3(
-                    (corner & 1) == 0 ? min.x : max.x,
-                    (corner & 2) == 0 ? min.y : max.y,
-                    (corner & 4) == 0 ? min.z : max.z);
-                Vector3 viewport = WorldToViewportPoint(point);
-                if (viewport.z <= 0f)
-                {
-                    // Behind the camera (the plane of a 2D sprite at the camera's own depth
-                    // counts as behind too).
-                    continue;
-                }
-
-                left = Mathf.Min(left, viewport.x);
-                right = Mathf.Max(right, viewport.x);
-                bottom = Mathf.Min(bottom, viewport.y);
-                top = Mathf.Max(top, viewport.y);
-            }
-
-            return right >= 0f && left <= 1f && top >= 0f && bottom <= 1f;
-        }
-
         private float HalfHeightAt(float depth)
         {
             if (_orthographic)

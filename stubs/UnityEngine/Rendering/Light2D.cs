@@ -8,21 +8,12 @@ namespace UnityEngine.Rendering.Universal
         private float _intensity = 1f;
 
         [SerializeField]
-        private Color _color = Color.white;
-
-        [SerializeField]
         private float _pointLightOuterRadius = 1f;
 
         public float intensity
         {
             get => _intensity;
             set => _intensity = value;
-        }
-
-        public Color color
-        {
-            get => _color;
-            set => _color = value;
         }
 
         public float pointLightOuterRadius

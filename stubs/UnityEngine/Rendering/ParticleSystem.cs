@@ -9,28 +9,16 @@ namespace UnityEngine
 
         public bool isPlaying => _isPlaying && gameObject.activeInHierarchy;
 
-        public void Play(bool withChildren = true)
+        // Plays the child systems too, as Unity's Play() does.
+        public void Play()
         {
-            foreach (ParticleSystem system in Affected(withChildren))
+            foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>(true))
             {
                 if (system.gameObject.activeInHierarchy)
                 {
                     system._isPlaying = true;
                 }
             }
-        }
-
-        public void Stop(bool withChildren = true)
-        {
-            foreach (ParticleSystem system in Affected(withChildren))
-            {
-                system._isPlaying = false;
-            }
-        }
-
-        private ParticleSystem[] Affected(bool withChildren)
-        {
-            return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         }
     }
 }

@@ -11,23 +11,14 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        private Texture2D _texture;
         private Rect _rect;
+        // In pixels from the rect's bottom-left corner, as in Unity.
         private Vector2 _pivot;
         private float _pixelsPerUnit;
 
         private Sprite()
         {
         }
-
-        public Texture2D texture => _texture;
-
-        public Rect rect => _rect;
-
-        // In pixels from the rect's bottom-left corner, as in Unity.
-        public Vector2 pivot => _pivot;
-
-        public float pixelsPerUnit => _pixelsPerUnit;
 
         // Local bounds in world units, centred relative to the pivot.
         public Bounds bounds
@@ -71,7 +62,6 @@ namespace UnityEngine
 
             var sprite = new Sprite
             {
-                _texture = texture,
                 _rect = rect,
                 _pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
                 _pixelsPerUnit = pixelsPerUnit,

@@ -1,7 +1,8 @@
 // Stand-in for Unity's SpriteRenderer (UnityEngine), written for this project's scripts.
 namespace UnityEngine
 {
-    public class SpriteRenderer : Renderer
+    // A Behaviour here (Unity's Renderer has its own enabled flag) so enabling follows the core's rules.
+    public class SpriteRenderer : Behaviour
     {
         [SerializeField]
         private Sprite _sprite;
@@ -11,9 +12,6 @@ namespace UnityEngine
 
         [SerializeField]
         private bool _flipX;
-
-        [SerializeField]
-        private bool _flipY;
 
         public Sprite sprite
         {
@@ -33,15 +31,9 @@ namespace UnityEngine
             set => _flipX = value;
         }
 
-        public bool flipY
-        {
-            get => _flipY;
-            set => _flipY = value;
-        }
-
-        // The sprite's local box (mirrored about the pivot when flipped), carried through the
-        // transform's position, rotation and scale.
-        public override Bounds bounds
+        // World-space axis-aligned box: the sprite's local box (mirrored about the pivot when
+        // flipped), carried through the transform's position, rotation and scale.
+        public Bounds bounds
         {
             get
             {
@@ -55,11 +47,6 @@ namespace UnityEngine
                 if (_flipX)
                 {
                     center.x = -center.x;
-                }
-
-                if (_flipY)
-                {
-                    center.y = -center.y;
                 }
 
                 Vector3 extents = local.extents;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Texture2D and TextureFormat (UnityEngine), written for this project's scripts.
+// Stand-in for Unity's Texture2D, TextureFormat, FilterMode and TextureWrapMode (UnityEngine), written for this project's scripts.
 using System;
 
 namespace UnityEngine
@@ -8,11 +8,28 @@ namespace UnityEngine
         RGBA32 = 4,
     }
 
-    public class Texture2D : Texture
+    public enum FilterMode
+    {
+        Bilinear = 1,
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat = 0,
+        Clamp = 1,
+    }
+
+    public class Texture2D : Object
     {
         private readonly int _width;
         private readonly int _height;
         private readonly Color[] _pixels;
+
+        [SerializeField]
+        private FilterMode _filterMode = FilterMode.Bilinear;
+
+        [SerializeField]
+        private TextureWrapMode _wrapMode = TextureWrapMode.Repeat;
 
         public Texture2D(int width, int height)
             : this(width, height, TextureFormat.RGBA32, true)
@@ -31,18 +48,20 @@ namespace UnityEngine
             _pixels = new Color[width * height];
         }
 
-        public override int width => _width;
+        public int width => _width;
 
-        public override int height => _height;
+        public int height => _height;
 
-        public void SetPixel(int x, int y, Color color)
+        public FilterMode filterMode
         {
-            _pixels[Index(x, y)] = color;
+            get => _filterMode;
+            set => _filterMode = value;
         }
 
-        public Color GetPixel(int x, int y)
+        public TextureWrapMode wrapMode
         {
-            return _pixels[Index(x, y)];
+            get => _wrapMode;
+            set => _wrapMode = value;
         }
 
         public void SetPixels(Color[] colors)
@@ -61,26 +80,9 @@ namespace UnityEngine
             Array.Copy(colors, _pixels, _pixels.Length);
         }
 
-        // There is no GPU copy here: the pixels set above are already what every reader sees.
+        // There is no GPU copy to upload to: the pixels set above are already the texture's.
         public void Apply()
         {
-        }
-
-        // Out-of-range coordinates wrap or clamp by wrapMode, as Unity's SetPixel/GetPixel do.
-        private int Index(int x, int y)
-        {
-            return WrapCoordinate(y, _height) * _width + WrapCoordinate(x, _width);
-        }
-
-        private int WrapCoordinate(int value, int size)
-        {
-            if (wrapMode == TextureWrapMode.Clamp)
-            {
-                return value < 0 ? 0 : value >= size ? size - 1 : value;
-            }
-
-            int wrapped = value % size;
-            return wrapped < 0 ? wrapped + size : wrapped;
         }
     }
 }

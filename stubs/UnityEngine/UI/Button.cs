@@ -6,20 +6,11 @@ namespace UnityEngine.UI
 {
     public class Button : Selectable
     {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
         // Listeners are added at runtime only, so a copy starts with a fresh event.
         [NonSerialized]
-        private ButtonClickedEvent _onClick = new ButtonClickedEvent();
+        private readonly UnityEvent _onClick = new UnityEvent();
 
-        public ButtonClickedEvent onClick
-        {
-            get => _onClick ??= new ButtonClickedEvent();
-            set => _onClick = value;
-        }
+        public UnityEvent onClick => _onClick;
 
         // What a pointer click does once the event system has let it through.
         internal void Press()

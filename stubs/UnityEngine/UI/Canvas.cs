@@ -5,16 +5,14 @@ namespace UnityEngine
 {
     public enum RenderMode
     {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
+        ScreenSpaceOverlay = 0
     }
 
     [RequireComponent(typeof(RectTransform))]
     [DisallowMultipleComponent]
     public sealed class Canvas : Behaviour
     {
-        private RenderMode _renderMode = RenderMode.ScreenSpaceOverlay;
+        private RenderMode _renderMode;
         private int _sortingOrder;
         private bool _overrideSorting;
         private bool _pixelPerfect;
@@ -43,71 +41,43 @@ namespace UnityEngine
             set => _pixelPerfect = value;
         }
 
-        public bool isRootCanvas
+        // The scale of a root canvas (the only ones asked), from its CanvasScaler.
+        internal float ScaleFactor
         {
             get
             {
-                for (var parent = transform.parent; parent != null; parent = parent.parent)
-                {
-                    if (parent.GetComponent<Canvas>() != null)
-                    {
-                        return false;
-                    }
-                }
-                return true;
-            }
-        }
-
-        public Canvas rootCanvas
-        {
-            get
-            {
-                var root = this;
-                for (var parent = transform.parent; parent != null; parent = parent.parent)
-                {
-                    var canvas = parent.GetComponent<Canvas>();
-                    if (canvas != null)
-                    {
-                        root = canvas;
-                    }
-                }
-                return root;
-            }
-        }
-
-        // The CanvasScaler on a root canvas decides its scale; nested canvases take the root's.
-        public float scaleFactor
-        {
-            get
-            {
-                var root = rootCanvas;
-                var scaler = root.GetComponent<CanvasScaler>();
+                var scaler = GetComponent<CanvasScaler>();
                 return scaler != null && scaler.enabled ? scaler.ComputeScaleFactor() : 1f;
             }
         }
 
-        // Sorting order that decides draw order: a nested canvas keeps its root's unless it overrides.
+        // Sorting order that decides draw order: a nested canvas keeps its parent's unless it overrides.
         internal int EffectiveSortingOrder
         {
             get
             {
-                if (_overrideSorting || isRootCanvas)
-                {
-                    return _sortingOrder;
-                }
+                var parentCanvas = ParentCanvas;
+                return _overrideSorting || parentCanvas == null ? _sortingOrder : parentCanvas.EffectiveSortingOrder;
+            }
+        }
+
+        // Every canvas is a screen-space overlay, so a root one drives its rect: the whole screen in canvas units.
+        internal bool DrivesOverlayRoot => ParentCanvas == null;
+
+        private Canvas ParentCanvas
+        {
+            get
+            {
                 for (var parent = transform.parent; parent != null; parent = parent.parent)
                 {
                     var canvas = parent.GetComponent<Canvas>();
                     if (canvas != null)
                     {
-                        return canvas.EffectiveSortingOrder;
+                        return canvas;
                     }
                 }
-                return _sortingOrder;
+                return null;
             }
         }
-
-        // The rect that a root overlay canvas drives: the whole screen in canvas units.
-        internal bool DrivesOverlayRoot => isRootCanvas && _renderMode == RenderMode.ScreenSpaceOverlay;
     }
 }

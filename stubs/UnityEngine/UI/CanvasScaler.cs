@@ -1,39 +1,30 @@
 // Stand-in for Unity's CanvasScaler (UnityEngine.UI), written for this project's scripts.
 namespace UnityEngine.UI
 {
+    // Scales with the screen size, matching width or height: the only mode the scripts set.
     [RequireComponent(typeof(Canvas))]
     [DisallowMultipleComponent]
     public class CanvasScaler : MonoBehaviour
     {
         public enum ScaleMode
         {
-            ConstantPixelSize,
             ScaleWithScreenSize
         }
 
         public enum ScreenMatchMode
         {
-            MatchWidthOrHeight = 0,
-            Expand = 1,
-            Shrink = 2
+            MatchWidthOrHeight = 0
         }
 
-        private ScaleMode _uiScaleMode = ScaleMode.ConstantPixelSize;
-        private float _scaleFactor = 1f;
+        private ScaleMode _uiScaleMode;
         private Vector2 _referenceResolution = new Vector2(800f, 600f);
-        private ScreenMatchMode _screenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
+        private ScreenMatchMode _screenMatchMode;
         private float _matchWidthOrHeight;
 
         public ScaleMode uiScaleMode
         {
             get => _uiScaleMode;
             set => _uiScaleMode = value;
-        }
-
-        public float scaleFactor
-        {
-            get => _scaleFactor;
-            set => _scaleFactor = Mathf.Max(0.01f, value);
         }
 
         public Vector2 referenceResolution
@@ -57,34 +48,12 @@ namespace UnityEngine.UI
         // Computed on demand from the current screen, so it never lags a frame behind.
         internal float ComputeScaleFactor()
         {
-            if (_uiScaleMode != ScaleMode.ScaleWithScreenSize)
-            {
-                return _scaleFactor;
-            }
-
-            float width = Screen.width;
-            float height = Screen.height;
-            if (_referenceResolution.x <= 0f || _referenceResolution.y <= 0f || width <= 0f || height <= 0f)
-            {
-                return 1f;
-            }
-
-            var widthRatio = width / _referenceResolution.x;
-            var heightRatio = height / _referenceResolution.y;
-            switch (_screenMatchMode)
-            {
-                case ScreenMatchMode.Expand:
-                    return Mathf.Min(widthRatio, heightRatio);
-                case ScreenMatchMode.Shrink:
-                    return Mathf.Max(widthRatio, heightRatio);
-                default:
-                    // Blending in log space makes a half match of a 2x-wide, 1x-high screen
-                    // give sqrt(2) rather than 1.5.
-                    var logWidth = System.Math.Log(widthRatio, 2.0);
-                    var logHeight = System.Math.Log(heightRatio, 2.0);
-                    var logBlend = logWidth + (logHeight - logWidth) * _matchWidthOrHeight;
-                    return (float)System.Math.Pow(2.0, logBlend);
-            }
+            // Blending in log space makes a half match of a 2x-wide, 1x-high screen
+            // give sqrt(2) rather than 1.5.
+            var logWidth = System.Math.Log(Screen.width / _referenceResolution.x, 2.0);
+            var logHeight = System.Math.Log(Screen.height / _referenceResolution.y, 2.0);
+            var logBlend = logWidth + (logHeight - logWidth) * _matchWidthOrHeight;
+            return (float)System.Math.Pow(2.0, logBlend);
         }
     }
 }

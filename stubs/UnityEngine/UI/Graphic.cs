@@ -9,13 +9,13 @@ namespace UnityEngine.UI
         private Color _color = Color.white;
         private bool _raycastTarget = true;
 
-        public virtual Color color
+        public Color color
         {
             get => _color;
             set => _color = value;
         }
 
-        public virtual bool raycastTarget
+        public bool raycastTarget
         {
             get => _raycastTarget;
             set => _raycastTarget = value;

@@ -43,11 +43,8 @@ namespace UnityEngine.EventSystems
             var sliders = new List<Selectable>();
             foreach (var transform in AllLive<Transform>().Where(candidate => Matches(candidate, path)))
             {
-                var slider = transform.GetComponent<Slider>();
-                if (slider == null)
-                {
-                    slider = transform.GetComponentInChildren<Slider>(true);
-                }
+                // Unity's GetComponentInChildren looks at the object itself first.
+                var slider = transform.GetComponentInChildren<Slider>(true);
                 if (slider != null && !sliders.Contains(slider))
                 {
                     sliders.Add(slider);
@@ -69,8 +66,7 @@ namespace UnityEngine.EventSystems
                 return Array.Empty<Selectable>();
             }
 
-            return SortByDrawOrder(AllLive<Selectable>()
-                .Where(selectable => (selectable is Button || selectable is Slider) && WhyUnreachable(selectable) == null));
+            return SortByDrawOrder(AllLive<Selectable>().Where(selectable => WhyUnreachable(selectable) == null));
         }
 
         // Texts a player would see now: active, under an enabled canvas, with some opacity left
@@ -110,10 +106,6 @@ namespace UnityEngine.EventSystems
 
         public static string PathOf(Transform transform)
         {
-            if (transform == null)
-            {
-                return string.Empty;
-            }
             var names = new List<string>();
             for (var current = transform; current != null; current = current.parent)
             {
@@ -233,13 +225,8 @@ namespace UnityEngine.EventSystems
 
         private static bool Matches(Transform transform, string path)
         {
-            if (string.IsNullOrEmpty(path))
-            {
-                return false;
-            }
-            var trimmed = path.Trim().Trim('/');
             var full = PathOf(transform);
-            return full == trimmed || full.EndsWith("/" + trimmed, StringComparison.Ordinal);
+            return full == path || full.EndsWith("/" + path, StringComparison.Ordinal);
         }
 
         private static IEnumerable<T> AllLive<T>() where T : Component

@@ -6,15 +6,12 @@ namespace UnityEngine.UI
         public enum Type
         {
             Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3
+            Sliced = 1
         }
 
         private Sprite _sprite;
-        private Type _type = Type.Simple;
+        private Type _type;
         private bool _preserveAspect;
-        private float _fillAmount = 1f;
 
         public Sprite sprite
         {
@@ -32,12 +29,6 @@ namespace UnityEngine.UI
         {
             get => _preserveAspect;
             set => _preserveAspect = value;
-        }
-
-        public float fillAmount
-        {
-            get => _fillAmount;
-            set => _fillAmount = Mathf.Clamp01(value);
         }
     }
 }

@@ -132,7 +132,7 @@ namespace UnityEngine
                 {
                     return base.localScale;
                 }
-                var factor = canvas.scaleFactor;
+                var factor = canvas.ScaleFactor;
                 var parentScale = parent == null ? Vector3.one : parent.lossyScale;
                 return new Vector3(
                     parentScale.x == 0f ? 0f : factor / parentScale.x,
@@ -208,11 +208,7 @@ namespace UnityEngine
 
         private static Vector2 ScreenSizeIn(Canvas canvas)
         {
-            var factor = canvas.scaleFactor;
-            if (factor <= 0f)
-            {
-                factor = 1f;
-            }
+            var factor = canvas.ScaleFactor;
             return new Vector2(Screen.width / factor, Screen.height / factor);
         }
     }

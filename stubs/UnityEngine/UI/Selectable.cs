@@ -10,17 +10,6 @@ namespace UnityEngine.UI
         public Color disabledColor { get; set; }
         public float colorMultiplier { get; set; }
         public float fadeDuration { get; set; }
-
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = new Color(1f, 1f, 1f, 1f),
-            highlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-            pressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 1f),
-            selectedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-            disabledColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 128f / 255f),
-            colorMultiplier = 1f,
-            fadeDuration = 0.1f
-        };
     }
 
     [DisallowMultipleComponent]
@@ -28,16 +17,13 @@ namespace UnityEngine.UI
     {
         public enum Transition
         {
-            None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            None
         }
 
         private bool _interactable = true;
         private Graphic _targetGraphic;
-        private Transition _transition = Transition.ColorTint;
-        private ColorBlock _colors = ColorBlock.defaultColorBlock;
+        private Transition _transition;
+        private ColorBlock _colors;
 
         public bool interactable
         {
@@ -65,21 +51,18 @@ namespace UnityEngine.UI
 
         // Interactable only when every enabled CanvasGroup above allows it, up to and including the
         // first one that ignores its parent groups.
-        public virtual bool IsInteractable()
+        internal bool IsInteractable()
         {
-            return _interactable && GroupsAllowInteraction();
-        }
-
-        private bool GroupsAllowInteraction()
-        {
+            if (!_interactable)
+            {
+                return false;
+            }
             for (var current = transform; current != null; current = current.parent)
             {
-                var groups = current.GetComponents<CanvasGroup>();
                 var stop = false;
-                for (var i = 0; i < groups.Length; i++)
+                foreach (var group in current.GetComponents<CanvasGroup>())
                 {
-                    var group = groups[i];
-                    if (group == null || !group.enabled)
+                    if (!group.enabled)
                     {
                         continue;
                     }
@@ -87,10 +70,7 @@ namespace UnityEngine.UI
                     {
                         return false;
                     }
-                    if (group.ignoreParentGroups)
-                    {
-                        stop = true;
-                    }
+                    stop |= group.ignoreParentGroups;
                 }
                 if (stop)
                 {

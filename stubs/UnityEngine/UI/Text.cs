@@ -3,23 +3,15 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
         MiddleLeft = 3,
         MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8
+        MiddleRight = 5
     }
 
     public enum FontStyle
     {
         Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldAndItalic = 3
+        Bold = 1
     }
 
     public enum HorizontalWrapMode
@@ -30,7 +22,6 @@ namespace UnityEngine
 
     public enum VerticalWrapMode
     {
-        Truncate = 0,
         Overflow = 1
     }
 }
@@ -42,14 +33,14 @@ namespace UnityEngine.UI
         private string _text = string.Empty;
         private Font _font;
         private int _fontSize = 14;
-        private FontStyle _fontStyle = FontStyle.Normal;
-        private TextAnchor _alignment = TextAnchor.UpperLeft;
-        private HorizontalWrapMode _horizontalOverflow = HorizontalWrapMode.Wrap;
-        private VerticalWrapMode _verticalOverflow = VerticalWrapMode.Truncate;
+        private FontStyle _fontStyle;
+        private TextAnchor _alignment;
+        private HorizontalWrapMode _horizontalOverflow;
+        private VerticalWrapMode _verticalOverflow;
         private bool _resizeTextForBestFit;
         private float _lineSpacing = 1f;
 
-        public virtual string text
+        public string text
         {
             get => _text;
             set => _text = value ?? string.Empty;

@@ -1,7 +1,11 @@
 // Stand-in for Unity's ButtonControl (UnityEngine.InputSystem.Controls), written for this project's scripts.
 namespace UnityEngine.InputSystem.Controls
 {
-    public class ButtonControl : InputControl
+    /// <summary>
+    /// A key or mouse button. The host writes a pending state at any time; the input update at the
+    /// start of a frame latches it, so a change shows from the next frame on.
+    /// </summary>
+    public class ButtonControl
     {
         private bool _hostDown;
         // A press (or release) between two input updates counts even when it is undone before the
@@ -11,18 +15,11 @@ namespace UnityEngine.InputSystem.Controls
         private bool _wasPressedThisFrame;
         private bool _wasHeldAtPreviousUpdate;
 
-        internal ButtonControl(string controlName)
-            : base(controlName)
-        {
-        }
-
-        public bool isPressed => _isPressed;
-
         public bool wasPressedThisFrame => _wasPressedThisFrame;
 
-        internal bool WasHeldAtPreviousUpdate => _wasHeldAtPreviousUpdate;
+        internal bool IsPressed => _isPressed;
 
-        internal override float Magnitude => _isPressed ? 1f : 0f;
+        internal bool WasHeldAtPreviousUpdate => _wasHeldAtPreviousUpdate;
 
         internal void SetFromHost(bool down)
         {
@@ -34,7 +31,7 @@ namespace UnityEngine.InputSystem.Controls
             _hostDown = down;
         }
 
-        internal override void Latch()
+        internal void Latch()
         {
             _wasHeldAtPreviousUpdate = _isPressed;
             _wasPressedThisFrame = _wentDownSinceUpdate;
@@ -42,7 +39,7 @@ namespace UnityEngine.InputSystem.Controls
             _wentDownSinceUpdate = false;
         }
 
-        internal override void Clear()
+        internal void Clear()
         {
             _hostDown = false;
             _wentDownSinceUpdate = false;

@@ -1,17 +1,10 @@
 // Stand-in for Unity's Vector2Control (UnityEngine.InputSystem.Controls), written for this project's scripts.
 namespace UnityEngine.InputSystem.Controls
 {
-    public class Vector2Control : InputControl
+    public class Vector2Control
     {
         private Vector2 _hostValue;
         private Vector2 _value;
-
-        internal Vector2Control(string controlName)
-            : base(controlName)
-        {
-        }
-
-        internal override float Magnitude => _value.magnitude;
 
         public Vector2 ReadValue()
         {
@@ -23,12 +16,12 @@ namespace UnityEngine.InputSystem.Controls
             _hostValue = value;
         }
 
-        internal override void Latch()
+        internal void Latch()
         {
             _value = _hostValue;
         }
 
-        internal override void Clear()
+        internal void Clear()
         {
             _hostValue = Vector2.zero;
             _value = Vector2.zero;
