@@ -32,7 +32,7 @@ namespace JamProject.Example
 
             foreach (Slider slider in Object.FindObjectsByType<Slider>(FindObjectsSortMode.InstanceID))
             {
-                if (GroupAlpha(slider.transform) > 0.001f)
+                if (HostUI.GroupAlpha(slider.transform) > 0.001f)
                 {
                     Console.WriteLine($"  slider {HostUI.PathOf(slider.transform)} = {N(slider.value)}"
                         + (reachable.Contains(slider) ? string.Empty : " (can't be dragged now)"));
@@ -71,36 +71,11 @@ namespace JamProject.Example
 
                 foreach (PlayingOneShot shot in source.PlayingOneShots)
                 {
-                    Console.WriteLine($"  sound {path}: one-shot \"{shot.Clip.name}\" volume {N(source.volume * shot.VolumeScale)}, at {N(shot.Time)} of {N(shot.Clip.length)} s" + muted);
+                    Console.WriteLine($"  sound {path}: one-shot \"{shot.Clip.name}\" volume {N(source.volume)}, at {N(shot.Time)} of {N(shot.Clip.length)} s" + muted);
                 }
             }
 
             Console.WriteLine($"  listener volume {N(AudioListener.volume)}");
-        }
-
-        // The alpha every CanvasGroup above it leaves, as for a graphic.
-        private static float GroupAlpha(Transform transform)
-        {
-            float alpha = 1f;
-            for (Transform current = transform; current != null; current = current.parent)
-            {
-                bool stop = false;
-                foreach (CanvasGroup group in current.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled)
-                    {
-                        alpha *= group.alpha;
-                        stop |= group.ignoreParentGroups;
-                    }
-                }
-
-                if (stop)
-                {
-                    break;
-                }
-            }
-
-            return alpha;
         }
 
         private static bool OnScreen(Camera camera, Bounds bounds)

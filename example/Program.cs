@@ -137,9 +137,10 @@ namespace JamProject.Example
             }
         }
 
+        // NaN and infinities are bad arguments: a wait that never ends, a slider value of NaN.
         private static bool TryNumber(string text, out float value)
         {
-            return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+            return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) && float.IsFinite(value);
         }
     }
 }

@@ -134,9 +134,7 @@ namespace JamProject.Example
                 return null;
             }
 
-            InputActionAsset asset = InputActionAsset.FromJson(File.ReadAllText(file));
-            asset.name = "PlayerControls";
-            return asset;
+            return InputActionAsset.FromJson(File.ReadAllText(file));
         }
 
         private static void BuildCrowbarPickup(Vector3 position)

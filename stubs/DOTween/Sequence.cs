@@ -127,7 +127,13 @@ namespace DG.Tweening
             for (int i = _items.Count - 1; i >= 0 && IsActiveDeep; i--)
             {
                 Item item = _items[i];
-                if (item.Tween != null && item.Start <= from && item.End >= to)
+                if (item.Tween == null)
+                {
+                    // A callback the timeline goes back over (a loop's rewind or a yoyo) fires
+                    // again when it is passed forward.
+                    item.Fired &= item.Start < to;
+                }
+                else if (item.Start <= from && item.End >= to)
                 {
                     item.Tween.MoveTo(Math.Clamp(to - item.Start, 0f, item.Tween.Span), false, false);
                 }

@@ -189,7 +189,7 @@ namespace UnityEngine
             }
 
             clip.LoadAudioData();
-            _oneShots.Add(new PlayingOneShot(clip, 1f, 0d));
+            _oneShots.Add(new PlayingOneShot(clip, 0d));
             MarkActive();
         }
 
@@ -290,7 +290,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    _oneShots[i] = new PlayingOneShot(shot.Clip, shot.VolumeScale, elapsed);
+                    _oneShots[i] = new PlayingOneShot(shot.Clip, elapsed);
                 }
             }
         }
@@ -298,20 +298,17 @@ namespace UnityEngine
         private const double LengthTolerance = 1e-5;
     }
 
-    // A one-shot still sounding on an AudioSource: its clip, the volume scale it was started with
-    // (heard at source volume x scale) and how many seconds of it have played.
+    // A one-shot still sounding on an AudioSource, heard at the source's volume: its clip and how
+    // many seconds of it have played.
     public readonly struct PlayingOneShot
     {
-        internal PlayingOneShot(AudioClip clip, float volumeScale, double elapsed)
+        internal PlayingOneShot(AudioClip clip, double elapsed)
         {
             Clip = clip;
-            VolumeScale = volumeScale;
             Elapsed = elapsed;
         }
 
         public AudioClip Clip { get; }
-
-        public float VolumeScale { get; }
 
         public float Time => (float)Elapsed;
 

@@ -18,11 +18,6 @@ namespace UnityEngine
             return EngineHost.FindSceneIndex(levelName) >= 0;
         }
 
-        public static bool CanStreamedLevelBeLoaded(int levelIndex)
-        {
-            return levelIndex >= 0 && levelIndex < EngineHost.SceneCount;
-        }
-
         internal static void RaiseLog(string text, LogType type)
         {
             logMessageReceived?.Invoke(text, string.Empty, type);

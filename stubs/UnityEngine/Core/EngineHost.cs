@@ -196,23 +196,19 @@ namespace UnityEngine
             return Roots().ToList().IndexOf(transform.gameObject);
         }
 
-        internal static void MoveRoot(Transform transform, int index)
+        // Roots keep their sibling order as their place in the object list.
+        internal static void MoveRootLast(Transform transform)
         {
-            List<GameObject> roots = Roots().ToList();
-            roots.Remove(transform.gameObject);
-            index = Math.Clamp(index, 0, roots.Count);
             _objects.Remove(transform.gameObject);
-            int position = index < roots.Count ? _objects.IndexOf(roots[index]) : _objects.Count;
-            _objects.Insert(position, transform.gameObject);
+            _objects.Add(transform.gameObject);
         }
 
         internal static void OnParentChanged(Transform transform)
         {
-            // Kept for sibling order of roots: a transform that becomes a root goes last.
+            // A transform that becomes a root goes last among the roots.
             if (transform.parent == null)
             {
-                _objects.Remove(transform.gameObject);
-                _objects.Add(transform.gameObject);
+                MoveRootLast(transform);
             }
         }
 

@@ -121,22 +121,16 @@ namespace UnityEngine
             return _parent == null ? EngineHost.RootIndex(this) : _parent.Children.IndexOf(this);
         }
 
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
-            List<Transform> siblings = _parent?.Children;
-            if (siblings == null)
+            if (_parent == null)
             {
-                EngineHost.MoveRoot(this, index);
+                EngineHost.MoveRootLast(this);
                 return;
             }
 
-            siblings.Remove(this);
-            siblings.Insert(Math.Clamp(index, 0, siblings.Count), this);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
+            _parent.Children.Remove(this);
+            _parent.Children.Add(this);
         }
 
         public Transform Find(string path)

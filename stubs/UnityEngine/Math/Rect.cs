@@ -1,6 +1,4 @@
 // Stand-in for Unity's Rect (UnityEngine), written for this project's scripts.
-using System;
-
 namespace UnityEngine
 {
     public struct Rect
@@ -25,7 +23,7 @@ namespace UnityEngine
 
         public Vector2 size => new Vector2(_width, _height);
 
-        public float xMax => MathF.Max(_x, _x + _width);
-        public float yMax => MathF.Max(_y, _y + _height);
+        public float xMax => _x + _width;
+        public float yMax => _y + _height;
     }
 }

@@ -11,15 +11,5 @@ namespace UnityEngine.UI
         private readonly UnityEvent _onClick = new UnityEvent();
 
         public UnityEvent onClick => _onClick;
-
-        // What a pointer click does once the event system has let it through.
-        internal void Press()
-        {
-            if (!isActiveAndEnabled || !IsInteractable())
-            {
-                return;
-            }
-            onClick.Invoke();
-        }
     }
 }

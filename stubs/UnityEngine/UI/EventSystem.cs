@@ -51,6 +51,8 @@ namespace UnityEngine.EventSystems
 
     public class StandaloneInputModule : BaseInputModule
     {
-        internal override bool CanDeliver => true;
+        // The legacy module reads the old input manager, which is off in a project that uses the
+        // Input System only, so it has no actions and delivers nothing.
+        internal override bool CanDeliver => false;
     }
 }

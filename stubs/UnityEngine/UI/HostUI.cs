@@ -28,7 +28,7 @@ namespace UnityEngine.EventSystems
                 return $"no such button: {path}";
             }
 
-            return Deliver(buttons, target => ((Button)target).Press());
+            return Deliver(buttons, target => ((Button)target).onClick.Invoke());
         }
 
         // Drags the slider at PATH, or the first slider under it, to value (clamped to its range).
@@ -55,7 +55,7 @@ namespace UnityEngine.EventSystems
                 return $"no such slider: {path}";
             }
 
-            return Deliver(sliders, target => ((Slider)target).Drag(value));
+            return Deliver(sliders, target => ((Slider)target).value = value);
         }
 
         // Buttons and sliders that a click or drag would reach now, back to front.
@@ -83,8 +83,14 @@ namespace UnityEngine.EventSystems
         // The graphic's own alpha times that of every CanvasGroup above it.
         public static float EffectiveAlpha(Graphic graphic)
         {
-            var alpha = graphic.color.a;
-            for (var current = graphic.transform; current != null; current = current.parent)
+            return graphic.color.a * GroupAlpha(graphic.transform);
+        }
+
+        // What every enabled CanvasGroup above it leaves, up to the first that ignores its parents.
+        public static float GroupAlpha(Transform transform)
+        {
+            var alpha = 1f;
+            for (var current = transform; current != null; current = current.parent)
             {
                 var stop = false;
                 foreach (var group in current.GetComponents<CanvasGroup>())

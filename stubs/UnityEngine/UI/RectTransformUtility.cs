@@ -4,7 +4,8 @@ namespace UnityEngine
     public static class RectTransformUtility
     {
         // Casts the screen point into the rect's plane and returns it in the rect's local space.
-        // A null camera means a screen-space overlay canvas, whose world space is screen pixels.
+        // Every canvas here is a screen-space overlay (the caller passes no camera), whose world
+        // space is screen pixels, so the ray runs straight into the screen from the point.
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
             localPoint = Vector2.zero;
@@ -13,30 +14,17 @@ namespace UnityEngine
                 return false;
             }
 
-            Vector3 origin;
-            Vector3 direction;
-            if (cam == null)
-            {
-                origin = new Vector3(screenPoint.x, screenPoint.y, 0f);
-                direction = new Vector3(0f, 0f, 1f);
-            }
-            else
-            {
-                origin = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 0f));
-                direction = cam.transform.forward;
-            }
-
-            var planePoint = rect.position;
-            var normal = rect.rotation * new Vector3(0f, 0f, 1f);
+            var origin = new Vector3(screenPoint.x, screenPoint.y, 0f);
+            var direction = new Vector3(0f, 0f, 1f);
+            var normal = rect.rotation * direction;
             var denominator = Vector3.Dot(direction, normal);
             if (Mathf.Abs(denominator) < 1e-6f)
             {
                 return false;
             }
 
-            var distance = Vector3.Dot(planePoint - origin, normal) / denominator;
-            var hit = origin + direction * distance;
-            var local = rect.InverseTransformPoint(hit);
+            var distance = Vector3.Dot(rect.position - origin, normal) / denominator;
+            var local = rect.InverseTransformPoint(origin + direction * distance);
             localPoint = new Vector2(local.x, local.y);
             return true;
         }

@@ -48,16 +48,6 @@ namespace UnityEngine.UI
             Set(input, false);
         }
 
-        // What a pointer drag does once the event system has let it through.
-        internal void Drag(float input)
-        {
-            if (!isActiveAndEnabled || !IsInteractable())
-            {
-                return;
-            }
-            Set(input, true);
-        }
-
         private void Set(float input, bool sendCallback)
         {
             var newValue = Mathf.Clamp01(input);
