@@ -206,7 +206,7 @@ namespace JamProject.Tests
             // The 3 s switch-off pause, then the intro is under way.
             Wait(4.2f);
             Assert.NotNull(Sound("menu music"));
-            Assert.Contains("НЕ ДАЙ ПОГАСНУТЬ", Texts());
+            Assert.Contains(HostUI.VisibleTexts(), text => text.name == "Game Title");
             Assert.Empty(Buttons());
 
             Wait(2f);
