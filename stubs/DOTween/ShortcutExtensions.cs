@@ -67,36 +67,22 @@ namespace DG.Tweening
         /// <summary>Shakes the scale towards start + punch and back, ending on the start scale.</summary>
         public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato, float elasticity)
         {
-            float[] swings = Shortcuts.PunchSwings(vibrato, elasticity);
-            return Shortcuts.Create(target, duration, () =>
-            {
-                Vector3 start = target.localScale;
-                return progress =>
-                {
-                    float amount = Shortcuts.SamplePunch(swings, progress);
-                    target.localScale = new Vector3(
-                        start.x + punch.x * amount,
-                        start.y + punch.y * amount,
-                        start.z + punch.z * amount);
-                };
-            });
+            return Punch(target, () => target.localScale, value => target.localScale = value, punch, duration, vibrato, elasticity);
         }
 
         /// <summary>Shakes the local rotation (euler degrees) towards start + punch and back.</summary>
         public static Tweener DOPunchRotation(this Transform target, Vector3 punch, float duration, int vibrato, float elasticity)
         {
+            return Punch(target, () => target.localEulerAngles, value => target.localEulerAngles = value, punch, duration, vibrato, elasticity);
+        }
+
+        private static Tweener Punch(Transform target, Func<Vector3> getter, Action<Vector3> setter, Vector3 punch, float duration, int vibrato, float elasticity)
+        {
             float[] swings = Shortcuts.PunchSwings(vibrato, elasticity);
             return Shortcuts.Create(target, duration, () =>
             {
-                Vector3 start = target.localEulerAngles;
-                return progress =>
-                {
-                    float amount = Shortcuts.SamplePunch(swings, progress);
-                    target.localEulerAngles = new Vector3(
-                        start.x + punch.x * amount,
-                        start.y + punch.y * amount,
-                        start.z + punch.z * amount);
-                };
+                Vector3 start = getter();
+                return progress => setter(start + punch * Shortcuts.SamplePunch(swings, progress));
             });
         }
 
