@@ -40,6 +40,11 @@ namespace JamProject.Example
             }
 
             Camera camera = Camera.main;
+            if (camera != null)
+            {
+                Console.WriteLine($"  camera at ({N(camera.transform.position.x)}, {N(camera.transform.position.y)})");
+            }
+
             foreach (SpriteRenderer sprite in Object.FindObjectsByType<SpriteRenderer>(FindObjectsSortMode.InstanceID))
             {
                 if (!sprite.enabled || sprite.sprite == null || sprite.color.a <= 0f)

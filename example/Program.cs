@@ -19,12 +19,15 @@ namespace JamProject.Example
         private const string Usage =
             "commands: wait S | click PATH | slide PATH V | key NAME down|up | press NAME | mouse X Y | lmb | look | quit";
 
-        public static int Main()
+        // Set by the `cursor-camera` argument: the level's camera then follows the pointer too.
+        public static bool CursorCamera { get; private set; }
+
+        public static int Main(string[] args)
         {
             Console.OutputEncoding = System.Text.Encoding.UTF8;
             EngineHost.SceneLoaded += scene => Console.WriteLine($"-- scene loaded: {scene.name} ({scene.buildIndex})");
 
-            RegisterScenes();
+            RegisterScenes(args.Contains("cursor-camera"));
             RunSettingsSystemGenerator();
             EngineHost.LoadScene(0);
 
@@ -56,8 +59,9 @@ namespace JamProject.Example
             return 0;
         }
 
-        public static void RegisterScenes()
+        public static void RegisterScenes(bool cursorCamera = false)
         {
+            CursorCamera = cursorCamera;
             EngineHost.RegisterScene(MainMenuScene.Path, MainMenuScene.Build);
             EngineHost.RegisterScene(SampleScene.Path, SampleScene.Build);
         }

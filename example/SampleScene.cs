@@ -269,6 +269,12 @@ namespace JamProject.Example
             camera.orthographic = true;
             camera.orthographicSize = 5f;
             camera.backgroundColor = new Color(0.02f, 0.03f, 0.06f, 1f);
+            if (Program.CursorCamera)
+            {
+                SceneField.Set(cameraObject.AddComponent<PlayerCursorCameraFollow>(), "_target", player);
+                return;
+            }
+
             VerticalCameraFollow2D follow = cameraObject.AddComponent<VerticalCameraFollow2D>();
             SceneField.Set(follow, "target", player);
         }

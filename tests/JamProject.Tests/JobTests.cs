@@ -132,26 +132,26 @@ namespace JamProject.Tests
         }
 
         // As the example starts: the scenes, the editor's generator once, then scene 0.
-        private static void StartGame()
+        private static void StartGame(bool cursorCamera = false)
         {
-            Program.RegisterScenes();
+            Program.RegisterScenes(cursorCamera);
             Assert.True(Program.RunSettingsSystemGenerator());
             EngineHost.LoadScene(0);
         }
 
         // Through the warning and the menu intro, until the menu's buttons answer.
-        private static void ReachMenu()
+        private static void ReachMenu(bool cursorCamera = false)
         {
-            StartGame();
+            StartGame(cursorCamera);
             Wait(7.5f);
             Click("Understood Button");
             Wait(6.5f);
         }
 
         // Play, then No to the story.
-        private static void EnterLevel()
+        private static void EnterLevel(bool cursorCamera = false)
         {
-            ReachMenu();
+            ReachMenu(cursorCamera);
             Click("Play Button");
             Wait(0.6f);
             Click("Story Choice No Button");
@@ -363,9 +363,10 @@ namespace JamProject.Tests
             Wait(1.5f);
             Assert.Equal(202f, camera.position.x, 1);
 
-            Place(24f, OnLedge);
-            camera.GetComponent<VerticalCameraFollow2D>().enabled = false;
-            camera.gameObject.AddComponent<PlayerCursorCameraFollow>().SetTarget(Player);
+            // Started with `cursor-camera`, the level's camera shifts toward the pointer instead.
+            EngineHost.Reset();
+            EnterLevel(cursorCamera: true);
+            camera = Camera.main.transform;
             HostInput.SetMousePosition(new Vector2(960f, 540f));
             Wait(1.5f);
             Vector3 centred = camera.position;
@@ -376,6 +377,9 @@ namespace JamProject.Tests
             HostInput.SetMousePosition(new Vector2(0f, 540f));
             Wait(1.5f);
             Assert.Equal(centred.x - 0.7f, camera.position.x, 2);
+            WalkTo(6f);
+            Wait(1.5f);
+            Assert.Equal(PlayerX - 0.7f, camera.position.x, 2);
         }
 
         [Fact]
