@@ -3,7 +3,6 @@ using System.Linq;
 using JamProject.Example;
 using JamProject.Features.Audio.Settings.View;
 using JamProject.Features.Gameplay.Monster.Bootstrap;
-using JamProject.Features.Gameplay.Player.View;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
