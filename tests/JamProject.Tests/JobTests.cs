@@ -470,6 +470,12 @@ namespace JamProject.Tests
             Place(36f);
             Wait(1.2f);
             Assert.True(MonsterX > 31f);
+
+            // Without a threat the whisper loop stops.
+            Assert.NotNull(Sound("monster whisper"));
+            Object.FindFirstObjectByType<MonsterBootstrap>().SetThreatActive(false);
+            Wait(0.5f);
+            Assert.Null(Sound("monster whisper"));
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using JamProject.Features.Gameplay.Player.View;
 using JamProject.Features.UI.Menu;
 using UnityEngine;
@@ -48,6 +50,36 @@ namespace JamProject.Tests
             Assert.InRange(left.alpha, 0.3f, 0.59f);
             EngineHost.RunSeconds(2.2f);
             AssertAlphas(0f, 0.6f, left, right);
+        }
+
+        [Fact]
+        public void Reveal_AgainOrAfterDestroy_LeavesNoSweepRunning()
+        {
+            MainMenuBackdropView view = Backdrop();
+            CanvasGroup left = Get<CanvasGroup>(view, "_leftBeamGroup");
+            CanvasGroup right = Get<CanvasGroup>(view, "_rightBeamGroup");
+
+            // The second Reveal restarts the sweep; in its hold no earlier sweep moves the beams.
+            view.Reveal(1f);
+            EngineHost.RunSeconds(1.4f);
+            view.Reveal(1f);
+            EngineHost.RunSeconds(3.2f);
+            AssertAlphas(0f, 0.6f, left, right);
+
+            Object.Destroy(view);
+            EngineHost.RunSeconds(1f);
+            AssertAlphas(0f, 0.6f, left, right);
+        }
+
+        [Fact]
+        public void Initialize_MoonIsOpaqueInsideItsRimAndClearBeyondIt()
+        {
+            MainMenuBackdropView view = Backdrop();
+            Texture2D moon = Get<List<Texture2D>>(view, "_runtimeTextures").First(texture => texture.width == 128 && texture.height == 128);
+            Color[] pixels = Get<Color[]>(moon, "_pixels");
+
+            Assert.Equal(1f, pixels[64 * 128 + 64].a);
+            Assert.Equal(0f, pixels[0].a);
         }
 
         private static void AssertAlphas(float left, float right, CanvasGroup leftGroup, CanvasGroup rightGroup)
@@ -112,6 +144,33 @@ namespace JamProject.Tests
             body.linearVelocity = Vector2.zero;
             EngineHost.RunSeconds(0.5f);
             Assert.Equal(Vector3.one, visual.transform.localScale);
+        }
+
+        [Fact]
+        public void PlayerView_SpriteDirectlyUnderPlayerWithoutVisualRoot_SquashesTheSpriteNotThePlayer()
+        {
+            GameObject player, sprite;
+            using (EngineHost.DeferWake())
+            {
+                new GameObject("Ground", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(200f, 1f);
+                player = new GameObject("Player", typeof(PlayerMovementView));
+                player.transform.position = new Vector3(0f, 1.01f, 0f);
+                sprite = new GameObject("Sprite", typeof(SpriteRenderer));
+                sprite.transform.SetParent(player.transform, false);
+                Set(player.GetComponent<PlayerMovementView>(), "_spriteRenderer", sprite.GetComponent<SpriteRenderer>());
+            }
+
+            var body = player.GetComponent<Rigidbody2D>();
+            float max = 0f;
+            for (int frame = 0; frame < 90; frame++)
+            {
+                body.linearVelocity = new Vector2(3f, body.linearVelocity.y);
+                EngineHost.Step();
+                max = Mathf.Max(max, sprite.transform.localScale.x);
+                Assert.Equal(Vector3.one, player.transform.localScale);
+            }
+
+            Assert.True(max > 1.05f);
         }
     }
 }

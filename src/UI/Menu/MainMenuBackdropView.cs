@@ -163,9 +163,10 @@ namespace JamProject.Features.UI.Menu
                 // shrinks to 0.58 length while the right fades in to 0.6 alpha and full length.
                 // Then a 0.7 s hold, the mirrored 2.8 s crossfade, another 0.7 s hold, and a
                 // restart. SetUpdate(true) keeps the endless loop running while Time.timeScale is
-                // 0.
+                // 0. Its target is the beam pivot, so the DOKill above and in OnDestroy ends it.
                 var sweepSequence = DOTween
                     .Sequence()
+                    .SetTarget(_beamPivot)
                     .SetUpdate(true)
                     .Append(
                         _leftBeamGroup
@@ -791,7 +792,7 @@ namespace JamProject.Features.UI.Menu
                     var dx = (x / (float)(resolution - 1) - 0.5f) * 2f;
                     var dy = (y / (float)(resolution - 1) - 0.5f) * 2f;
                     var distance = Mathf.Sqrt(dx * dx + dy * dy);
-                    var alpha = 1f - Mathf.SmoothStep(0.92f, 0.99f, distance);
+                    var alpha = 1f - Mathf.SmoothStep(0f, 1f, Mathf.InverseLerp(0.92f, 0.99f, distance));
                     pixels[y * resolution + x] = new Color(0.78f, 0.86f, 0.96f, alpha);
                 }
             }

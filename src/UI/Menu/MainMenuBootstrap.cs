@@ -580,7 +580,8 @@ namespace JamProject.Features.UI.Menu
 
             _settingsPanelRect.localScale = Vector3.one * 0.94f;
             _settingsGroup.alpha = 0f;
-            Sequence open = DOTween.Sequence().SetUpdate(true);
+            // Targets the group, so the DOKill in HandleSettingsClosed also ends the fade nested here.
+            Sequence open = DOTween.Sequence().SetTarget(_settingsGroup).SetUpdate(true);
             open.Append(_settingsGroup.DOFade(1f, 0.22f));
             open.Join(_settingsPanelRect
                 .DOScale(Vector3.one, 0.34f)

@@ -337,6 +337,11 @@ namespace JamProject.Features.Gameplay.Monster.Bootstrap
 
             _threatActive = isActive;
             _presenter?.SetThreatActive(isActive);
+            // Update no longer runs the whisper without a threat, so a playing loop is stopped here.
+            if (!isActive)
+            {
+                StopApproachWhisper();
+            }
         }
 
         /// <summary>

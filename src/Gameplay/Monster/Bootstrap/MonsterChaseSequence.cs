@@ -365,9 +365,11 @@ namespace JamProject.Features.Gameplay.Monster.Bootstrap
             }
 
             AudioSettingsController controller = AudioSettingsController.Instance;
-            // With the controller present the fade always starts from base volume 1 rather than
-            // the current value, so a fade that interrupted another starts from full volume.
-            float startVolume = controller != null ? 1f : _cricketsAudioSource.volume;
+            // With the controller present the source's volume is base volume times the Effects
+            // volume, so the fade starts from the base volume that gives the current value.
+            float startVolume = controller != null && controller.EffectsVolume > 0f
+                ? _cricketsAudioSource.volume / controller.EffectsVolume
+                : _cricketsAudioSource.volume;
             float elapsed = 0f;
             while (elapsed < duration)
             {

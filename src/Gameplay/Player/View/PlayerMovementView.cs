@@ -103,7 +103,10 @@ namespace JamProject.Features.Gameplay.Player.View
             // skips all animation.
             if (_visualRoot == null && _spriteRenderer != null && _spriteRenderer.transform != transform)
             {
+                // A sprite directly under this object is its own visual root, so squash never
+                // rescales the collider and body.
                 _visualRoot = _spriteRenderer.transform.parent != null
+                    && _spriteRenderer.transform.parent != transform
                     ? _spriteRenderer.transform.parent
                     : _spriteRenderer.transform;
             }
