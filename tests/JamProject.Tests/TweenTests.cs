@@ -106,20 +106,35 @@ namespace JamProject.Tests
             Assert.False(music.isPlaying);
         }
 
-        [Fact]
-        public void PlayerView_LoopsSquashWhileRunningAndReturnsToBaseScaleWhenIdle()
+        // A player on the ground with a sprite child, handed to its view as the visual root or only
+        // as the sprite renderer.
+        private static GameObject PlayerOnGround(bool asVisualRoot, out GameObject child)
         {
-            GameObject player, visual;
             using (EngineHost.DeferWake())
             {
                 new GameObject("Ground", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(200f, 1f);
-                player = new GameObject("Player", typeof(PlayerMovementView));
+                var player = new GameObject("Player", typeof(PlayerMovementView));
                 player.transform.position = new Vector3(0f, 1.01f, 0f);
-                visual = new GameObject("Visual", typeof(SpriteRenderer));
-                visual.transform.SetParent(player.transform, false);
-                Set(player.GetComponent<PlayerMovementView>(), "_visualRoot", visual.transform);
-            }
+                child = new GameObject("Visual", typeof(SpriteRenderer));
+                child.transform.SetParent(player.transform, false);
+                var view = player.GetComponent<PlayerMovementView>();
+                if (asVisualRoot)
+                {
+                    Set(view, "_visualRoot", child.transform);
+                }
+                else
+                {
+                    Set(view, "_spriteRenderer", child.GetComponent<SpriteRenderer>());
+                }
 
+                return player;
+            }
+        }
+
+        [Fact]
+        public void PlayerView_LoopsSquashWhileRunningAndReturnsToBaseScaleWhenIdle()
+        {
+            GameObject player = PlayerOnGround(true, out GameObject visual);
             var body = player.GetComponent<Rigidbody2D>();
             EngineHost.RunSeconds(0.5f);
             Assert.Equal(Vector3.one, visual.transform.localScale);
@@ -149,17 +164,7 @@ namespace JamProject.Tests
         [Fact]
         public void PlayerView_SpriteDirectlyUnderPlayerWithoutVisualRoot_SquashesTheSpriteNotThePlayer()
         {
-            GameObject player, sprite;
-            using (EngineHost.DeferWake())
-            {
-                new GameObject("Ground", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(200f, 1f);
-                player = new GameObject("Player", typeof(PlayerMovementView));
-                player.transform.position = new Vector3(0f, 1.01f, 0f);
-                sprite = new GameObject("Sprite", typeof(SpriteRenderer));
-                sprite.transform.SetParent(player.transform, false);
-                Set(player.GetComponent<PlayerMovementView>(), "_spriteRenderer", sprite.GetComponent<SpriteRenderer>());
-            }
-
+            GameObject player = PlayerOnGround(false, out GameObject sprite);
             var body = player.GetComponent<Rigidbody2D>();
             float max = 0f;
             for (int frame = 0; frame < 90; frame++)

@@ -337,7 +337,7 @@ namespace JamProject.Features.Gameplay.Monster.Bootstrap
 
             _threatActive = isActive;
             _presenter?.SetThreatActive(isActive);
-            // Update no longer runs the whisper without a threat, so a playing loop is stopped here.
+            // Update skips the whisper while there is no threat, so a loop still playing is stopped here.
             if (!isActive)
             {
                 StopApproachWhisper();
