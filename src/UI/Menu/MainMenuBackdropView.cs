@@ -164,7 +164,7 @@ namespace JamProject.Features.UI.Menu
                 // Then a 0.7 s hold, the mirrored 2.8 s crossfade, another 0.7 s hold, and a
                 // restart. SetUpdate(true) keeps the endless loop running while Time.timeScale is
                 // 0. Its target is the beam pivot, so the DOKill above and in OnDestroy ends it.
-                var sweepSequence = DOTween
+                DOTween
                     .Sequence()
                     .SetTarget(_beamPivot)
                     .SetUpdate(true)

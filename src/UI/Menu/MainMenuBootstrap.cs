@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem.UI;
-using UnityEngine.Events;
 using DG.Tweening;
 using System.Collections;
 using JamProject.Features.Audio.Settings.Service;
@@ -360,7 +359,7 @@ namespace JamProject.Features.UI.Menu
                 .DOScale(new Vector3(1f, 0.015f, 1f), 0.22f)
                 .SetEase(Ease.InQuad));
             close.InsertCallback(0.22f, () => _warningRoot.SetActive(false));
-            close.AppendInterval(Mathf.Max(0f, 2.78f));
+            close.AppendInterval(2.78f);
             close.OnComplete(() =>
             {
                 if (_menuBackdrop != null)

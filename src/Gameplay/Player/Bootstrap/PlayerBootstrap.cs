@@ -1,3 +1,5 @@
+using JamProject.Features.Audio.Settings.Service;
+using JamProject.Features.Audio.Settings.View;
 using JamProject.Features.Gameplay.Player.Config;
 using JamProject.Features.Gameplay.Monster.Bootstrap;
 using JamProject.Features.Gameplay.Player.Controller;
@@ -58,9 +60,9 @@ namespace JamProject.Features.Gameplay.Player.Bootstrap
                 _boxHitAudioSource.playOnAwake = false;
                 _boxHitAudioSource.spatialBlend = 0f;
                 // Registration is skipped when no settings controller instance exists.
-                JamProject.Features.Audio.Settings.View.AudioSettingsController.Instance?.RegisterSource(
+                AudioSettingsController.Instance?.RegisterSource(
                     _boxHitAudioSource,
-                    JamProject.Features.Audio.Settings.Service.AudioChannel.Effects,
+                    AudioChannel.Effects,
                     1f);
             }
             catch (System.InvalidOperationException exception)
@@ -94,7 +96,7 @@ namespace JamProject.Features.Gameplay.Player.Bootstrap
         private void OnDestroy()
         {
             _inputReader?.Dispose();
-            JamProject.Features.Audio.Settings.View.AudioSettingsController.Instance?.UnregisterSource(_boxHitAudioSource);
+            AudioSettingsController.Instance?.UnregisterSource(_boxHitAudioSource);
             _inputReader = null;
             _presenter = null;
         }
