@@ -375,59 +375,58 @@ namespace JamProject.Features.UI.Menu
                     ? new Color(0.035f, 0.085f, 0.115f, 1f)
                     : new Color(0.045f, 0.092f, 0.12f, 1f);
             var shadowColor = new Color(0.012f, 0.032f, 0.052f, 1f);
-            var crownRadius = 24f + variant * 5f;
-            var crownBottom = 226f - variant * 7f;
+            var crownBottom = 24f + variant * 5f;
+            var crownTop = 226f - variant * 7f;
             // The exact middle of the 160 columns (0 to 159), so the tree is symmetric about the
             // texture centre.
             var centerX = 79.5f;
 
             for (var y = 0; y < height; y++)
             {
-                // Texture row 0 is the bottom, so crownStart is 0 at crownBottom and 1 at row
-                // crownRadius and runs top-down through the crown. For variant 0 the crown spans
+                // Texture row 0 is the bottom, so crownDepth is 0 at crownTop and 1 at row
+                // crownBottom and runs top-down through the crown. For variant 0 the crown spans
                 // rows 24 to 226; rows outside it get no crown.
-                var crownStart = (crownBottom - y) / (crownBottom - crownRadius);
-                var inCrown = crownStart >= 0f && crownStart <= 1f;
+                var crownDepth = (crownTop - y) / (crownTop - crownBottom);
+                var inCrown = crownDepth >= 0f && crownDepth <= 1f;
                 var tier = inCrown
-                    ? Mathf.Clamp(Mathf.FloorToInt(crownStart * 6f), 0, 5)
+                    ? Mathf.Clamp(Mathf.FloorToInt(crownDepth * 6f), 0, 5)
                     : -1;
-                var crownWidth = 0f;
+                var crownHalfWidth = 0f;
 
                 if (inCrown)
                 {
-                    // There are six tiers, with tier 0 at the top. Within a tier localStart goes
+                    // There are six tiers, with tier 0 at the top. Within a tier tierDepth goes
                     // from 0 to 1 downwards and the half-width grows from 2.5 to tierMax, which
                     // gives the stacked outline. For variant 0, tierMax runs from about 20.8 on
                     // the top tier to 65 on the bottom one.
-                    var localStart = crownStart * 6f - tier;
+                    var tierDepth = crownDepth * 6f - tier;
                     var tierMax = Mathf.Lerp(12f, 65f + variant * 3f, (tier + 1) / 6f);
-                    var tierInset = Mathf.Lerp(2.5f, tierMax, localStart);
+                    var tierHalfWidth = Mathf.Lerp(2.5f, tierMax, tierDepth);
                     // Only the positive half of the sine adds width, up to 3 + 0.4·tier pixels,
                     // which scallops each tier's edge. The variant shifts the phase so the three
                     // sprites differ.
-                    var wave = Mathf.Sin((localStart * 5f + tier * 0.7f + variant)
+                    var wave = Mathf.Sin((tierDepth * 5f + tier * 0.7f + variant)
                         * Mathf.PI);
-                    crownWidth = tierInset + Mathf.Max(0f, wave) * (3f + tier * 0.4f);
+                    crownHalfWidth = tierHalfWidth + Mathf.Max(0f, wave) * (3f + tier * 0.4f);
                 }
 
                 for (var x = 0; x < width; x++)
                 {
                     var distance = Mathf.Abs(x - centerX);
-                    var opacity = crownWidth - distance;
+                    var edgeDistance = crownHalfWidth - distance;
                     var pixel = Color.clear;
 
-                    if (inCrown && opacity >= -1.5f)
+                    if (inCrown && edgeDistance >= -1.5f)
                     {
-                        var alpha = Mathf.SmoothStep(0f, 2.5f, opacity + 1.5f);
-                        var depth = Mathf.InverseLerp(0f, 1f, crownStart);
+                        var alpha = Mathf.SmoothStep(0f, 2.5f, edgeDistance + 1.5f);
                         // Pixels nearer the centre line get up to a 0.22 lift towards the
                         // highlight colour. The left half of the texture gets an extra 0.12, so
                         // the sprite is lit from one side.
                         var shade = Mathf.Clamp01(
-                            (1f - distance / Mathf.Max(1f, crownWidth)) * 0.22f
+                            (1f - distance / Mathf.Max(1f, crownHalfWidth)) * 0.22f
                             + (x < centerX ? 0.12f : 0f));
                         // Lower tiers darken towards shadowColor by up to 72%.
-                        var shaded = Color.Lerp(deepColor, shadowColor, depth * 0.72f);
+                        var shaded = Color.Lerp(deepColor, shadowColor, crownDepth * 0.72f);
                         shaded = Color.Lerp(shaded, new Color(0.09f, 0.15f, 0.17f, 1f), shade);
                         pixel = new Color(shaded.r, shaded.g, shaded.b, alpha);
                     }
@@ -663,8 +662,8 @@ namespace JamProject.Features.UI.Menu
             {
                 // Row 0 is SkyBottom. The 4×128 texture is stretched over the whole backdrop, and
                 // bilinear filtering smooths the steps between rows.
-                var horizontal = y / (float)(height - 1);
-                var color = Color.Lerp(SkyBottom, SkyTop, horizontal);
+                var heightRatio = y / (float)(height - 1);
+                var color = Color.Lerp(SkyBottom, SkyTop, heightRatio);
                 for (var x = 0; x < width; x++)
                 {
                     pixels[y * width + x] = color;

@@ -203,11 +203,11 @@ namespace JamProject.Features.Gameplay.Ending.Bootstrap
             // The left edge of the collider bounds is tested, so the whole body must be past the
             // right edge of the view. With the default margin of 0.025, the viewport x must exceed
             // 1.025, which is 2.5% of the screen width beyond the edge.
-            var complete = new Vector3(
+            var leftEdge = new Vector3(
                 bounds.min.x,
                 bounds.center.y,
                 _playerMovementView.transform.position.z);
-            var viewportPoint = _camera.WorldToViewportPoint(complete);
+            var viewportPoint = _camera.WorldToViewportPoint(leftEdge);
             return viewportPoint.x > 1f + _viewportExitMargin;
         }
 
